@@ -10,7 +10,6 @@ using Autofac;
 using System.Threading.Tasks;
 using IxvoNix.Core.Helpers;
 using System.Linq;
-using IxvoNix.Core.DataManager;
 using System.Collections.Generic;
 using IxvoNix.Core.Models;
 using Plugin.Geolocator.Abstractions;
@@ -242,7 +241,7 @@ namespace IxvoNix.Android
                 List<AlarmGroup> alarmGroup = await _alarmGroupService.GetAlarmGroupForUserAsync(UserInfo.Id);
                 Alarm alarm = new Alarm
                 {
-                    AlarmType = AlarmType.Alarm,
+                    AlarmType = AlarmType.Active,
                     Message = GetText(Resource.String.alarm_created),
                     UserId = UserInfo.Id,
                     Location = Location == null ? null : new Core.Models.Location

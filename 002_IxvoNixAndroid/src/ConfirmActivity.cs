@@ -116,7 +116,7 @@ namespace IxvoNix.Android
                     Message = txtComment.Text,
                     TimeStamp = DateTime.Now,
                     UserId = UserInfo.Id,
-                    UpdateType = AlarmUpdateType.Confirmation,
+                    UpdateType = AlarmUpdateType.Approve,
                     IsFromStationaryDevice = false,
                     UserName = UserInfo.Name,
                     LocationName = UserInfo.Name + "'s location",

@@ -123,7 +123,7 @@ namespace IxvoNix.Android
             Intent notificationIntent = new Intent(this, typeof(PassiveAlarmReceiver));
             notificationIntent.PutExtra("message", message);
             notificationIntent.PutExtra("title", title);
-            notificationIntent.PutExtra("action", ActionType.PASSIVE.ToString());
+            notificationIntent.PutExtra("action", ActionType.PassiveTrigger.ToString());
             notificationIntent.PutExtra("alarmid", alarmId);
 
             // Request code 0 with UpdateCurrent means each call replaces any pending reminder from
@@ -133,7 +133,7 @@ namespace IxvoNix.Android
             AlarmManager alarmManager = (AlarmManager)GetSystemService(AlarmService);
             // SetExact with RtcWakeup fires at the wall-clock time and wakes the device, so the
             // reminder is not deferred while asleep.
-            alarmManager.SetExact(AlarmType.RtcWakeup, calendar.TimeInMillis, broadcast);
+            alarmManager.SetExact(global::Android.App.AlarmType.RtcWakeup, calendar.TimeInMillis, broadcast);
         }
     }
 }

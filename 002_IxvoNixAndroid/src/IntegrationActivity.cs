@@ -5,7 +5,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Widget;
-using AndroidFlicLibrary;
 using Autofac;
 using IxvoNix.Android.Adapters;
 using IxvoNix.Core.Helpers;
@@ -50,9 +49,9 @@ namespace IxvoNix.Android
 
             this._eventList = new List<FlicType>
             {
-                new FlicType{Type= FlicEventType.Click, Name =  FlicEventType.Click.ToString() },
+                new FlicType{Type= FlicEventType.SingleClick, Name =  FlicEventType.SingleClick.ToString() },
                 new FlicType{ Type= FlicEventType.DoubleClick, Name =  FlicEventType.DoubleClick.ToString() },
-                new FlicType{Type= FlicEventType.Drag, Name =  FlicEventType.Drag.ToString() },
+                new FlicType{Type= FlicEventType.Hold, Name =  FlicEventType.Hold.ToString() },
             };
 
             var adapter = new TriggerTypeAdapter(this, this._eventList);

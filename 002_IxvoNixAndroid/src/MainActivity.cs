@@ -17,7 +17,6 @@ using Java.Util;
 using Newtonsoft.Json;
 using Plugin.Geolocator.Abstractions;
 using IxvoNix.Android.Fragments;
-using IxvoNix.Android.Helpers;
 using IxvoNix.Core;
 using IxvoNix.Core.Helpers;
 using IxvoNix.Core.Models.Enums;
@@ -27,10 +26,8 @@ using Autofac;
 using IxvoNix.Core.Interfaces;
 using IxvoNix.Core.Models;
 using IxvoNix.Core.LocalDatabase;
-using IxvoNix.Core.CustomEventArgs;
 using WindowsAzure.Messaging;
 using static Android.Support.V4.View.ViewPager;
-using IxvoNix.Core.Enums;
 
 namespace IxvoNix.Android
 {
@@ -156,6 +153,7 @@ namespace IxvoNix.Android
 
             CheckPermissions();
             CreateNotificationChannel();
+            CheckUserAccess();
         }
 
         /// <summary>
@@ -304,6 +302,42 @@ namespace IxvoNix.Android
             {
                 StartStopDialogNotify(_title, _message, _type);
             }
+        }
+
+        /// <summary>
+        /// The options menu opens the profile, tone, integration, work week and about screens.
+        /// </summary>
+        public override bool OnCreateOptionsMenu(global::Android.Views.IMenu menu)
+        {
+            MenuInflater.Inflate(Resource.Menu.menu_main, menu);
+            return true;
+        }
+
+        public override bool OnOptionsItemSelected(global::Android.Views.IMenuItem item)
+        {
+            Type screen;
+            switch (item.ItemId)
+            {
+                case Resource.Id.menuProfile:
+                    screen = typeof(ProfileActivity);
+                    break;
+                case Resource.Id.menuTone:
+                    screen = typeof(ToneActivity);
+                    break;
+                case Resource.Id.menuIntegration:
+                    screen = typeof(IntegrationActivity);
+                    break;
+                case Resource.Id.menuWorkWeek:
+                    screen = typeof(WorkingActivity);
+                    break;
+                case Resource.Id.menuAbout:
+                    screen = typeof(AboutActivity);
+                    break;
+                default:
+                    return base.OnOptionsItemSelected(item);
+            }
+            StartActivity(new Intent(this, screen));
+            return true;
         }
 
         #region button setup methods
@@ -701,7 +735,7 @@ namespace IxvoNix.Android
 
                 var alarm = new Core.Models.Alarm()
                 {
-                    AlarmType = AlarmType.Emergency,
+                    AlarmType = Core.Models.Enums.AlarmType.Active,
                     Message = GetText(Resource.String.fall_down),
                     UserId = UserInfo.Id,
                     Location = Location == null ? null : new Core.Models.Location

@@ -8,7 +8,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Autofac;
-using IxvoNix.Android.Classes;
 using IxvoNix.Android.Receivers;
 using IxvoNix.Core.Helpers;
 using IxvoNix.Core.Interfaces;

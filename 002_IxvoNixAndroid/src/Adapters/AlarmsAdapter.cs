@@ -11,6 +11,7 @@ using IxvoNix.Android.UI.Interfaces;
 using IxvoNix.Android.UI.Lists;
 using IxvoNix.Core.Models.Enums;
 using IxvoNix.Core.ViewModels;
+using AlarmType = IxvoNix.Core.Models.Enums.AlarmType;
 
 namespace IxvoNix.Android.Adapters
 {

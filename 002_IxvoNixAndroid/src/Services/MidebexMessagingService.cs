@@ -123,16 +123,16 @@ namespace IxvoNix.Android.Services
 
             switch (alarmData.Action)
             {
-                case ActionType.RedAlarm:
-                case ActionType.DarkAlarm:
-                case ActionType.AlarmClosed:
+                case ActionType.Alarm:
+                case ActionType.PassiveTrigger:
+                case ActionType.AlarmTerminate:
                     // The id is passed as a JSON string, so a null AlarmId becomes the text
                     // "null".
                     var id = JsonConvert.SerializeObject(alarmData.AlarmId);
                     intent = new Intent(this, typeof(AlarmDetailsActivity));
                     intent.PutExtra("AlarmId", id);
                     break;
-                case ActionType.AlarmUpdated:
+                case ActionType.AlarmUpdate:
                     intent = new Intent(this, typeof(MainActivity));
                     break;
                 default:
@@ -157,16 +157,16 @@ namespace IxvoNix.Android.Services
 
             switch (alarmData.Action)
             {
-                case ActionType.RedAlarm:
+                case ActionType.Alarm:
                     notificationBuilder.SetContentText(GetText(Resource.String.join_alarm_text));                    
                     break;
-                case ActionType.AlarmUpdated:                    
+                case ActionType.AlarmUpdate:                    
                     notificationBuilder.SetContentText(notification.Message);                    
                     break;
-                case ActionType.DarkAlarm:
+                case ActionType.PassiveTrigger:
                     notificationBuilder.SetContentText(notification.Message);                    
                     break;
-                case ActionType.AlarmClosed:
+                case ActionType.AlarmTerminate:
                     notificationBuilder.SetContentText(GetText(Resource.String.alarm_deleted));
                     // Rewritten so that the in-app dialog shows the same text as the notification.
                     notification.Message = GetText(Resource.String.alarm_deleted);                    
@@ -234,7 +234,7 @@ namespace IxvoNix.Android.Services
 
                 // Only red alarms and closed alarms get a details button; the other actions show
                 // just OK.
-                if (alarmData.Action == ActionType.RedAlarm || alarmData.Action == ActionType.AlarmClosed)
+                if (alarmData.Action == ActionType.Alarm || alarmData.Action == ActionType.AlarmTerminate)
                 {
                     alertDialog.SetButton(GetText(Resource.String.details_dialog), (c, ev) =>
                     {
@@ -357,16 +357,16 @@ namespace IxvoNix.Android.Services
                 {
                     switch (notification.Action)
                     {
-                        case ActionType.RedAlarm:
+                        case ActionType.Alarm:
                             AlarmReceived(notification);                            
                             break;
-                        case ActionType.DarkAlarm:
+                        case ActionType.PassiveTrigger:
                             AlarmReceived(notification);                            
                             break;
-                        case ActionType.AlarmUpdated:                            
+                        case ActionType.AlarmUpdate:                            
                             AlarmUpdateReceived(notification);
                             break;
-                        case ActionType.AlarmClosed:                            
+                        case ActionType.AlarmTerminate:                            
                             AlarmTerminated(notification);
                             break;
                         default:
@@ -410,14 +410,14 @@ namespace IxvoNix.Android.Services
 
             switch (notif.Action)
             {
-                case ActionType.RedAlarm:
-                case ActionType.DarkAlarm:
-                case ActionType.AlarmClosed:
+                case ActionType.Alarm:
+                case ActionType.PassiveTrigger:
+                case ActionType.AlarmTerminate:
                     var id = JsonConvert.SerializeObject(notif.AlarmId);
                     intent = new Intent(this, typeof(AlarmDetailsActivity));
                     intent.PutExtra("AlarmId", id);
                     break;
-                case ActionType.AlarmUpdated:
+                case ActionType.AlarmUpdate:
                     intent = new Intent(this, typeof(MainActivity));
                     break;
                 default:
@@ -438,16 +438,16 @@ namespace IxvoNix.Android.Services
 
             switch (notif.Action)
             {
-                case ActionType.RedAlarm:
+                case ActionType.Alarm:
                     notificationBuilder.SetContentText(GetText(Resource.String.join_alarm_text));                    
                     break;
-                case ActionType.AlarmUpdated:                    
+                case ActionType.AlarmUpdate:                    
                     notificationBuilder.SetContentText(notif.Message);                    
                     break;
-                case ActionType.DarkAlarm:
+                case ActionType.PassiveTrigger:
                     notificationBuilder.SetContentText(notif.Message);                    
                     break;
-                case ActionType.AlarmClosed:
+                case ActionType.AlarmTerminate:
                     notificationBuilder.SetContentText(GetText(Resource.String.alarm_deleted));                    
                     break;
                 default:
@@ -508,7 +508,7 @@ namespace IxvoNix.Android.Services
                     alertDialog.Dismiss();
                 });
 
-                if (notif.Action == ActionType.RedAlarm || notif.Action == ActionType.AlarmClosed)
+                if (notif.Action == ActionType.Alarm || notif.Action == ActionType.AlarmTerminate)
                 {                
                         alertDialog.SetButton(GetText(Resource.String.details_dialog), (c, ev) =>
                     {

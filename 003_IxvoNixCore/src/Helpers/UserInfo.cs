@@ -1,6 +1,4 @@
 using Newtonsoft.Json;
-using IxvoNix.Core.DAO;
-using IxvoNix.Core.DAO.Repositories;
 using IxvoNix.Core.Models;
 using System.Linq;
 

@@ -1,4 +1,3 @@
-using IxvoNix.Core.Models.Responses;
 using IxvoNix.Core.ViewModels;
 using System.Threading.Tasks;
 

@@ -15,7 +15,7 @@ namespace IxvoNix.Core.Interfaces
         Task<List<WorkPlan>> GetAllWorkPlansForUserAsync(string id);
 
         /// <summary>
-        /// Item2 of the tuple is the success flag; Item1 is the plan returned with it.
+        /// Item2 of the tuple is true when the call failed; Item1 is the plan returned with it.
         /// </summary>
         Task<Tuple<WorkPlan, bool>> CreateWorkPlanAsync(WorkPlan workPlan);
 

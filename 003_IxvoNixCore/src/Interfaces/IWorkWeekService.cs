@@ -9,7 +9,7 @@ namespace IxvoNix.Core.Interfaces
         Task<WorkWeek> GetWorkWeekAsync(int id);
 
         /// <summary>
-        /// Item2 reports success; Item1 is the week returned alongside it.
+        /// Item2 is true when the call failed; Item1 is the week returned alongside it.
         /// </summary>
         Task<Tuple<WorkWeek, bool>> CreateWorkWeekAsync(WorkWeek workWeek);
 

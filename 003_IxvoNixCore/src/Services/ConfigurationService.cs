@@ -28,8 +28,7 @@ namespace IxvoNix.Core.Services
 
         public async Task<List<Configuration>> GetConfigurationsAsync(IEnumerable<string> keys)
         {
-            var result = await HttpClientHelper.PostAsync<IEnumerable<string>>("configuration/getConfigs", keys);
-            return null;
+            return await HttpClientHelper.PostAsync<List<Configuration>>("configuration/getConfigs", keys);
         }
     }
 }
