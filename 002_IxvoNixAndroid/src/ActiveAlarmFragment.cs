@@ -38,7 +38,7 @@ namespace IxvoNix.Android
         public bool WasTriggered = false;
         public Alarm TriggeredAlarm;
         public Position Location;
-        private Beacon _beacon;
+        private Core.Models.Beacon _beacon;
         public AlarmUpdate LastAlarmUpdate { get; set; }
         public System.Timers.Timer CheckActiveAlarmTimer;
         private Color _backgroundColor;
@@ -189,7 +189,7 @@ namespace IxvoNix.Android
                 {
                     // Id2 and Id3 of the closest beacon are converted to int for the Beacon model.
                     // Id1 is copied unchanged.
-                    _beacon = new Beacon { Id1 = closest.Id1, Id2 = Convert.ToInt32(closest.Id2), Id3 = Convert.ToInt32(closest.Id3) };
+                    _beacon = new Core.Models.Beacon { Id1 = closest.Id1, Id2 = Convert.ToInt32(closest.Id2), Id3 = Convert.ToInt32(closest.Id3) };
                 }
             }
 

@@ -42,6 +42,8 @@ namespace IxvoNix.Android
             var toolbar = FindViewById<Toolbar>(Resource.Id.toolbar);
             toolbarTitle = FindViewById<TextView>(Resource.Id.toolbarTitle);
             imgLogo = FindViewById<ImageView>(Resource.Id.imgLogo);
+            // The screen's label until the screen sets its own title.
+            toolbarTitle.Text = Title;
             SetSupportActionBar(toolbar);
             SupportActionBar.SetDisplayShowTitleEnabled(false);
 

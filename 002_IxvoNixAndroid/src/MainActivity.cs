@@ -7,7 +7,6 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.Design.Widget;
-using Android.Support.V4.Widget;
 using Android.Support.V4.View;
 using Android.Support.V7.Widget;
 using AltBeaconOrg.BoundBeacon;

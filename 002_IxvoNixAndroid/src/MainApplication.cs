@@ -193,7 +193,7 @@ namespace IxvoNix.Android
             if (SettingsHelper.VibrationEnabled)
                 builder.SetVibrate(new long[] { 200, 1000 });
 
-            Notification note = builder.Build();
+            global::Android.App.Notification note = builder.Build();
 
             // NoClear and OngoingEvent keep the notification shown while scanning runs.
             note.Flags = NotificationFlags.NoClear | NotificationFlags.OngoingEvent;
@@ -216,9 +216,9 @@ namespace IxvoNix.Android
 
         public void DidExitRegion(Region region) { }
 
-        public void DidRangeBeaconsInRegion(ICollection<Beacon> beacons, Region region)
+        public void DidRangeBeaconsInRegion(ICollection<AltBeaconOrg.BoundBeacon.Beacon> beacons, Region region)
         {
-            List<Beacon> beaconList = new List<Beacon>();
+            List<AltBeaconOrg.BoundBeacon.Beacon> beaconList = new List<AltBeaconOrg.BoundBeacon.Beacon>();
 
             // An empty scan clears Closest, so alarms do not carry the location of a beacon that
             // is no longer seen.

@@ -14,6 +14,8 @@ namespace AltBeaconOrg.BoundBeacon
 		static BeaconManager instance;
 		static List<Beacon> beaconsInRange = new List<Beacon>();
 
+		readonly Context application;
+
 		readonly List<IBeaconConsumer> consumers = new List<IBeaconConsumer>();
 		readonly List<IRangeNotifier> rangeNotifiers = new List<IRangeNotifier>();
 		readonly List<IMonitorNotifier> monitorNotifiers = new List<IMonitorNotifier>();
@@ -22,9 +24,17 @@ namespace AltBeaconOrg.BoundBeacon
 		// last scan.
 		readonly Dictionary<string, (Region Region, bool Inside)> monitoredRegions = new Dictionary<string, (Region, bool)>();
 
+		BeaconManager(Context application)
+		{
+			this.application = application;
+		}
+
+		/// <summary>One manager for each run of the app (a new application object is a new process).</summary>
 		public static BeaconManager GetInstanceForApplication(Context context)
 		{
-			return instance ?? (instance = new BeaconManager());
+			if (instance == null || instance.application != context.ApplicationContext)
+				instance = new BeaconManager(context.ApplicationContext);
+			return instance;
 		}
 
 		public IList<BeaconParser> BeaconParsers { get; } = new List<BeaconParser>();

@@ -48,6 +48,7 @@ namespace Android.Content
 		public string GetStringExtra(string name) => _extras.GetString(name);
 		public int GetIntExtra(string name, int defaultValue) => _extras.GetInt(name, defaultValue);
 		public long GetLongExtra(string name, long defaultValue) => _extras.Get(name) is long l ? l : defaultValue;
+		public double GetDoubleExtra(string name, double defaultValue) => _extras.Get(name) is double d ? d : defaultValue;
 		public bool GetBooleanExtra(string name, bool defaultValue) => _extras.GetBoolean(name, defaultValue);
 		public T GetParcelableExtra<T>(string name) where T : class => _extras.Get(name) as T;
 		public object GetParcelableExtra(string name) => _extras.Get(name);

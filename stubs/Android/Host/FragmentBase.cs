@@ -36,6 +36,7 @@ namespace Android
 
 			public string GetString(int resId) => Host.Res.GetString(resId);
 			public string GetString(int resId, params object[] formatArgs) => Host.Res.GetString(resId, formatArgs);
+		public string GetText(int resId) => Host.Res.GetString(resId);
 			public void StartActivity(Intent intent) => Host.StartActivity(Host_, intent, -1);
 
 			internal void Attach(Activity activity, ViewGroup container)

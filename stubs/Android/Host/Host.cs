@@ -23,6 +23,8 @@ namespace Android
 		public static readonly List<Activity> Stack = new List<Activity>();
 		public static Activity Top => Stack.LastOrDefault();
 		public static readonly List<Dialog> Dialogs = new List<Dialog>();
+		/// <summary>The dialogs on the screen: those of the top activity (another activity's stay behind it).</summary>
+		public static IEnumerable<Dialog> ShownDialogs => Dialogs.Where(d => d.Context == Top || !(d.Context is Activity));
 		public static readonly ConcurrentQueue<string> Toasts = new ConcurrentQueue<string>();
 		public static readonly ConcurrentQueue<Intent> Started = new ConcurrentQueue<Intent>();
 		public static readonly SortedDictionary<int, Notification> Notifications = new SortedDictionary<int, Notification>();
@@ -72,6 +74,22 @@ namespace Android
 			Receivers.Clear();
 		}
 
+		/// <summary>A new phone: nothing running, nothing posted or set, permissions not yet granted, network on.</summary>
+		public static void Reset()
+		{
+			Kill();
+			while (Toasts.TryDequeue(out _)) { }
+			while (Started.TryDequeue(out _)) { }
+			while (Loop.Errors.TryDequeue(out _)) { }
+			lock (Notifications)
+				Notifications.Clear();
+			lock (Alarms)
+				Alarms.Clear();
+			Granted.Clear();
+			NetworkOn = true;
+			KeyboardShown = false;
+		}
+
 		public static void StartActivity(Context from, Intent intent, int requestCode)
 		{
 			var type = intent.Component ?? FilterTarget(intent.Action);
@@ -99,6 +117,7 @@ namespace Android
 			var previous = Top;
 			if (previous != null)
 				Pause(previous);
+			KeyboardShown = false;
 			var a = (Activity)Activator.CreateInstance(type);
 			a.Intent = intent;
 			a.Title = type.GetCustomAttribute<ActivityAttribute>()?.Label;

@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.Text.Json;
 using Android.App;
+using Android.Content;
 using Android.Libraries;
 
 namespace Firebase.Messaging
@@ -11,17 +12,19 @@ namespace Firebase.Messaging
 	public class FirebaseMessagingService : Service
 	{
 		static FirebaseMessagingService running;
+		static Context runningFor;
 
 		public virtual void OnMessageReceived(RemoteMessage message) { }
 
 		/// <summary>
 		/// Host hook: a push message with these data entries reaches the app's service, which is
-		/// created once and kept, as the system keeps a running service.
+		/// created once for each run of the app and kept, as the system keeps a running service.
 		/// </summary>
 		public static void Deliver(IDictionary<string, string> data)
 		{
-			if (running == null)
+			if (running == null || runningFor != Android.Host.Application)
 			{
+				runningFor = Android.Host.Application;
 				running = (FirebaseMessagingService)System.Activator.CreateInstance(AppComponents.Find(typeof(FirebaseMessagingService)));
 				running.OnCreate();
 			}
@@ -46,10 +49,9 @@ namespace Firebase.Messaging
 
 		public class Notification : Java.Lang.Object
 		{
-			public string Title { get; private set; }
 			public string Body { get; private set; }
 
-			/// <summary>Title and body (or message) of the payload's JSON object; null when it is none.</summary>
+			/// <summary>The body (or message) of the payload's JSON object; null when it is no JSON object.</summary>
 			internal static Notification Parse(string json)
 			{
 				try
@@ -62,9 +64,7 @@ namespace Firebase.Messaging
 						foreach (JsonProperty property in document.RootElement.EnumerateObject())
 						{
 							string name = property.Name.ToLowerInvariant();
-							if (name == "title")
-								notification.Title = property.Value.ToString();
-							else if (name == "body" || name == "message" && notification.Body == null)
+							if (name == "body" || (name == "message" && notification.Body == null))
 								notification.Body = property.Value.ToString();
 						}
 						return notification;
