@@ -368,7 +368,7 @@ namespace IxvoNix.Android
                         var alarmUpdates = await _alarmUpdateService.GetAlarmUpdatesAsync(TriggeredAlarm.Id);
                         if (alarmUpdates.Count != 0)
                         {
-                            var lastAlarmUpdate = alarmUpdates.OrderBy(a => a.TimeStamp).FirstOrDefault();
+                            var lastAlarmUpdate = alarmUpdates.OrderByDescending(a => a.TimeStamp).FirstOrDefault();
                             LastAlarmUpdate = lastAlarmUpdate;
                             // The update timestamp is turned into local time before it is compared
                             // with DateTime.Now. For example, a timestamp 90 minutes before now
@@ -498,7 +498,7 @@ namespace IxvoNix.Android
                     // then stays on screen.
                     if (alarmUpdates != null && alarmUpdates?.Count != 0)
                     {
-                        var lastAlarmUpdate = alarmUpdates.OrderBy(a => a.TimeStamp).FirstOrDefault();
+                        var lastAlarmUpdate = alarmUpdates.OrderByDescending(a => a.TimeStamp).FirstOrDefault();
                         LastAlarmUpdate = lastAlarmUpdate;
                         var minutesAgo = (DateTime.Now - lastAlarmUpdate.TimeStamp.ToLocalTime()).TotalMinutes;
 

@@ -64,6 +64,21 @@ namespace IxvoNix.Android
             }
         }
 
+        /// <summary>
+        /// The app is in front while one of these screens is resumed (MainApplication.IsActivityVisible).
+        /// </summary>
+        protected override void OnResume()
+        {
+            base.OnResume();
+            MainApplication.ActivityResumed();
+        }
+
+        protected override void OnPause()
+        {
+            base.OnPause();
+            MainApplication.ActivityPaused();
+        }
+
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
             if (item.ItemId == global::Android.Resource.Id.Home)

@@ -716,7 +716,7 @@ namespace IxvoNix.Android
         #endregion
 
         #region AlarmService Methods
-        private async void GetCurrentLocation()
+        private async Task GetCurrentLocation()
         {
             Location = await _locationService.GetCurrentLocation();
         }
@@ -728,6 +728,7 @@ namespace IxvoNix.Android
         {
             try
             {
+                await GetCurrentLocation();
                 var address = await _locationService.GetAddressForPositionAsync(Location);
 
                 var alarmGroup = await _alarmGroupService.GetAlarmGroupForUserAsync(UserInfo.Id);

@@ -39,10 +39,12 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 		public static Phone Start(int port, string dataFolder)
 		{
 			dataFolder = Path.GetFullPath(dataFolder);
+			var install = !Directory.Exists(dataFolder);
 			Directory.CreateDirectory(dataFolder);
 			Environment.SetEnvironmentVariable("HOME", dataFolder);
 			var phone = new Phone { Port = port, DataFolder = dataFolder };
 			phone._backend = IxvoNix.Backend.BackendServer.Start(port);
+			WindowsAzure.Messaging.NotificationHub.Registrations.Clear();
 			Core.Helpers.SettingsHelper.PlacesService = "http://127.0.0.1:" + port + "/maps/api/";
 			if (Host.Loop == null)
 				Host.Boot(typeof(IxvoNix.Android.MainApplication).Assembly);
@@ -52,6 +54,9 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 			{
 				RegisterPackages();
 				Host.CreateApplication();
+				// As Firebase does, a new install gets its push token at its first start.
+				if (install)
+					Firebase.Iid.FirebaseInstanceId.NewToken("fcm-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 				Host.Launch();
 			});
 			Host.Loop.WaitIdle(IdleTimeout);
@@ -428,7 +433,7 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 					break;
 				case Spinner spinner:
 					var items = Rows(spinner);
-					s += " " + (spinner.Selected >= 0 && spinner.Selected < items.Count ? Quote(items[spinner.Selected]) : "(none)") + " of " + string.Join(" | ", items);
+					s += " " + (spinner.Selected >= 0 && spinner.Selected < items.Count ? items[spinner.Selected] : "(none)") + " of " + string.Join(" | ", items);
 					break;
 				case ListView list:
 					var rows = Rows(list);
