@@ -368,7 +368,7 @@ namespace IxvoNix.Backend
         private static string CreateToken(BackendState s, string userId)
         {
             var header = Base64Url(Encoding.UTF8.GetBytes("{\"alg\":\"HS256\",\"typ\":\"JWT\"}"));
-            var payload = Base64Url(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { sub = userId, exp = DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeSeconds() })));
+            var payload = Base64Url(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { sub = userId, exp = new DateTimeOffset(s.Now.AddDays(1)).ToUnixTimeSeconds() })));
             return header + "." + payload + "." + Sign(s, header + "." + payload);
         }
 
@@ -384,7 +384,7 @@ namespace IxvoNix.Backend
             }
 
             var payload = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(parts[1].Replace('-', '+').Replace('_', '/').PadRight((parts[1].Length + 3) / 4 * 4, '='))));
-            if ((long)payload["exp"] < DateTimeOffset.UtcNow.ToUnixTimeSeconds())
+            if ((long)payload["exp"] < new DateTimeOffset(s.Now).ToUnixTimeSeconds())
             {
                 return null;
             }

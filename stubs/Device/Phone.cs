@@ -44,7 +44,8 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 			Environment.SetEnvironmentVariable("HOME", dataFolder);
 			var phone = new Phone { Port = port, DataFolder = dataFolder };
 			phone._backend = IxvoNix.Backend.BackendServer.Start(port);
-			WindowsAzure.Messaging.NotificationHub.Registrations.Clear();
+			lock (WindowsAzure.Messaging.NotificationHub.Registrations)
+				WindowsAzure.Messaging.NotificationHub.Registrations.Clear();
 			Core.Helpers.SettingsHelper.PlacesService = "http://127.0.0.1:" + port + "/maps/api/";
 			if (Host.Loop == null)
 				Host.Boot(typeof(IxvoNix.Android.MainApplication).Assembly);
@@ -54,9 +55,12 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 			{
 				RegisterPackages();
 				Host.CreateApplication();
-				// As Firebase does, a new install gets its push token at its first start.
+				// A new install: Firebase gives it its push token at its first start, the Flic app knows no button of it.
 				if (install)
+				{
 					Firebase.Iid.FirebaseInstanceId.NewToken("fcm-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+					IO.Flic.Lib.FlicManager.Install();
+				}
 				Host.Launch();
 			});
 			Host.Loop.WaitIdle(IdleTimeout);
@@ -405,8 +409,9 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 			lock (Host.Alarms)
 				foreach (var alarm in Host.Alarms)
 					sb.AppendLine("alarm " + DateTimeOffset.FromUnixTimeMilliseconds(alarm.At).ToLocalTime().ToString("HH:mm:ss") + " " + alarm.Operation.Intent);
-			foreach (var registration in WindowsAzure.Messaging.NotificationHub.Registrations)
-				sb.AppendLine("hub " + registration);
+			lock (WindowsAzure.Messaging.NotificationHub.Registrations)
+				foreach (var registration in WindowsAzure.Messaging.NotificationHub.Registrations)
+					sb.AppendLine("hub " + registration);
 			if (Host.KeyboardShown && top != null)
 				sb.AppendLine("keyboard shown");
 			while (Host.Loop.Errors.TryDequeue(out var error))
@@ -465,9 +470,14 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 			for (int i = 0; view.RawAdapter != null && i < view.RawAdapter.Count; i++)
 			{
 				var row = view.RawAdapter.GetView(i, null, view);
-				rows.Add(string.Join(" ", Visible(row).OfType<TextView>().Where(t => t.Text != "").Select(t => Quote(t.Text))));
+				rows.Add(string.Join(" ", Visible(row).Select(Cell).Where(c => c != "")));
 			}
 			return rows;
 		}
+
+		/// <summary>What one view of a row shows: its text, its image, or the rows of a list inside it.</summary>
+		static string Cell(View v) => v is TextView t ? (t.Text == "" ? "" : Quote(t.Text))
+			: v is ImageView image && image.ImageResource != 0 ? "image " + Host.Res.Name(image.ImageResource)
+			: v is ListView list ? string.Join(" ", Rows(list)) : "";
 	}
 }

@@ -75,6 +75,9 @@ namespace IO.Flic.Lib
 		}
 
 		internal static FlicButton Known(string id) => instance.KnownButtons.FirstOrDefault(b => b.ButtonId == id);
+
+		/// <summary>Host hook: a new install of the app, which has grabbed no button yet.</summary>
+		public static void Install() => instance.KnownButtons.Clear();
 	}
 
 	public class FlicButton : Java.Lang.Object

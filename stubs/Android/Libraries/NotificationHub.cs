@@ -9,7 +9,7 @@ namespace WindowsAzure.Messaging
 {
 	public class NotificationHub : Java.Lang.Object
 	{
-		/// <summary>Host hook: the registrations of every hub (for printing).</summary>
+		/// <summary>Host hook: the registrations of every hub (for printing; lock it, the app registers from other threads).</summary>
 		public static IList<Registration> Registrations { get; } = new List<Registration>();
 
 		readonly string notificationHubPath;
@@ -22,10 +22,13 @@ namespace WindowsAzure.Messaging
 		/// <summary>The native registration of this push handle on the hub, with these tags, replaces the one it had.</summary>
 		public Registration Register(string pnsHandle, params string[] tags)
 		{
-			Remove(pnsHandle);
-			var registration = new Registration(notificationHubPath, pnsHandle, tags.ToList());
-			Registrations.Add(registration);
-			return registration;
+			lock (Registrations)
+			{
+				Remove(pnsHandle);
+				var registration = new Registration(notificationHubPath, pnsHandle, tags.ToList());
+				Registrations.Add(registration);
+				return registration;
+			}
 		}
 
 		public void UnregisterAll(string pnsHandle) => Remove(pnsHandle);
@@ -34,8 +37,9 @@ namespace WindowsAzure.Messaging
 		{
 			if (string.IsNullOrWhiteSpace(pnsHandle))
 				throw new ArgumentException("pnsHandle");
-			foreach (Registration registration in Registrations.Where(r => r.NotificationHubPath == notificationHubPath && r.PNSHandle == pnsHandle).ToList())
-				Registrations.Remove(registration);
+			lock (Registrations)
+				foreach (Registration registration in Registrations.Where(r => r.NotificationHubPath == notificationHubPath && r.PNSHandle == pnsHandle).ToList())
+					Registrations.Remove(registration);
 		}
 	}
 
