@@ -44,6 +44,7 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 			Environment.SetEnvironmentVariable("HOME", dataFolder);
 			var phone = new Phone { Port = port, DataFolder = dataFolder };
 			phone._backend = IxvoNix.Backend.BackendServer.Start(port);
+			Plugin.Geolocator.CrossGeolocator.Current.Position = null;
 			lock (WindowsAzure.Messaging.NotificationHub.Registrations)
 				WindowsAzure.Messaging.NotificationHub.Registrations.Clear();
 			Core.Helpers.SettingsHelper.PlacesService = "http://127.0.0.1:" + port + "/maps/api/";

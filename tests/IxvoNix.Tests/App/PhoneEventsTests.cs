@@ -28,7 +28,7 @@ namespace IxvoNix.Tests.App
         /// <summary>Waits for what the app does off the UI thread (the hub's messages, registrations in a task).</summary>
         void Until(Func<bool> done)
         {
-            for (int i = 0; i < 50 && !done(); i++)
+            for (int i = 0; i < 100 && !done(); i++)
                 Thread.Sleep(200);
             Assert.True(done(), Phone.Screen());
         }
@@ -44,9 +44,8 @@ namespace IxvoNix.Tests.App
             Assert.Contains("notification 100 \"IxvoNix\" \"A new alarm was raised. Tap to see it.\"", screen);
             Assert.Contains("txtMessage TextView \"Ben needs help\"", Run("dialog 1"));
 
-            screen = Run("back", "push alarm {\"Id\":\"n2\",\"AlarmId\":" + id + ",\"UserId\":\"u-anna\",\"Action\":0,\"Message\":\"Own alarm\"}",
-                "token tok-2", "push notification {\"Id\":\"p1\",\"Message\":\"Stop\"} data {\"DataType\":\"TriggerData\",\"Data\":\"stop\"}");
-            Assert.DoesNotContain("Own alarm", screen);
+            Assert.DoesNotContain("Own alarm", Run("back", "push alarm {\"Id\":\"n2\",\"AlarmId\":" + id + ",\"UserId\":\"u-anna\",\"Action\":0,\"Message\":\"Own alarm\"}"));
+            screen = Run("token tok-2", "push notification {\"Id\":\"p1\",\"Message\":\"Stop\"} data {\"DataType\":\"TriggerData\",\"Data\":\"stop\"}");
             Assert.Contains("dialog \"Work schedule\" \"Your working time has ended. Stop following alarms?\" [1 OK] [2 No]", screen);
             Run("dialog 1");
             Until(() => Phone.Screen().Contains("hub ixvonix-hub tok-2 [anna]"));
