@@ -223,8 +223,8 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 				case "broadcast":
 					var receiver = Host.App.GetTypes().First(t => t.Name == args[0] && typeof(BroadcastReceiver).IsAssignableFrom(t));
 					var intent = new Intent(Host.Application, receiver);
-					foreach (var pair in args.Skip(1).Select(a => a.Split('=', 2)))
-						intent.PutExtra(pair[0], Value(pair[1]));
+					foreach (System.Text.RegularExpressions.Match pair in System.Text.RegularExpressions.Regex.Matches(Rest(line, 2), "(\\S+?)=(\"[^\"]*\"|\\S*)"))
+						intent.PutExtra(pair.Groups[1].Value, Value(pair.Groups[2].Value));
 					Host.SendBroadcast(intent);
 					break;
 				case "flic":
