@@ -14,12 +14,11 @@ namespace IxvoNix.Android
 
         public static void UpdateUI(object sender, int alarmId)
         {
-            UpdateUIChanged?.Invoke(sender, new UpdateUIEventArgs { AlarmId = alarmId });
+            UpdateUIChanged?.Invoke(sender, new UpdateUIEventArgs());
         }
     }
 
     public class UpdateUIEventArgs : EventArgs
     {
-        public int AlarmId { get; set; }
     }
 }

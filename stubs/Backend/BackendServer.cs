@@ -93,7 +93,7 @@ namespace IxvoNix.Backend
                     return Results.Unauthorized();
                 }
 
-                return new { access_token = CreateToken(s, user.Id), token_type = "bearer" };
+                return new { access_token = CreateToken(s, user.Id) };
             });
 
             // users
@@ -206,17 +206,9 @@ namespace IxvoNix.Backend
             Get(api, "devices/{id:int}", c => s.Devices.FirstOrDefault(d => d.Id == Id(c)));
             Get(api, "devices/user/{id}", c => s.Devices.LastOrDefault(d => d.UserId == Text(c, "id")));
 
-            // notifications: kept as sent; the push hub and the SMS gateway are not the server's
-            Post<Notification>(api, "notifications/apns", (c, notification) =>
-            {
-                s.Notifications.Add(notification);
-                return true;
-            });
-            Post<Sms>(api, "notifications/sms", (c, sms) =>
-            {
-                s.SmsSent.Add(sms);
-                return true;
-            });
+            // notifications: taken as sent; the push hub and the SMS gateway are not the server's
+            Post<Notification>(api, "notifications/apns", (c, notification) => true);
+            Post<Sms>(api, "notifications/sms", (c, sms) => true);
 
             // passive alarms
             Post<PassiveAlarm>(api, "passivealarms", (c, passiveAlarm) =>
@@ -332,8 +324,7 @@ namespace IxvoNix.Backend
                 var found = string.IsNullOrWhiteSpace(input) ? new List<Place>() : s.Places.Where(p => p.Description.Contains(input.Trim(), StringComparison.OrdinalIgnoreCase)).ToList();
                 return Json(new
                 {
-                    predictions = found.Select(p => new { description = p.Description, id = p.PlaceId, place_id = p.PlaceId, reference = p.PlaceId }),
-                    status = found.Count > 0 ? "OK" : "ZERO_RESULTS"
+                    predictions = found.Select(p => new { description = p.Description, place_id = p.PlaceId })
                 });
             });
             app.MapGet("/maps/api/geocode/json", (HttpContext c) =>
@@ -341,13 +332,7 @@ namespace IxvoNix.Backend
                 var found = s.Places.Where(p => p.PlaceId == c.Request.Query["place_id"]).ToList();
                 return Json(new
                 {
-                    results = found.Select(p => new
-                    {
-                        formatted_address = p.Description,
-                        place_id = p.PlaceId,
-                        geometry = new { location = new { lat = p.Lat, lng = p.Lng }, location_type = "ROOFTOP" }
-                    }),
-                    status = found.Count > 0 ? "OK" : "ZERO_RESULTS"
+                    results = found.Select(p => new { geometry = new { location = new { lat = p.Lat, lng = p.Lng } } })
                 });
             });
         }

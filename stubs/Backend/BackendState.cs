@@ -40,8 +40,6 @@ namespace IxvoNix.Backend
         public List<WorkPlan> WorkPlans = new List<WorkPlan>();
         public List<WorkWeek> WorkWeeks = new List<WorkWeek>();
         public Dictionary<int, List<CreateTriggerViewModel>> Triggers = new Dictionary<int, List<CreateTriggerViewModel>>();
-        public List<Notification> Notifications = new List<Notification>();
-        public List<Sms> SmsSent = new List<Sms>();
 
         /// <summary>
         /// The operator may move the server's clock forward, so a timed alarm fires without waiting.
@@ -98,7 +96,6 @@ namespace IxvoNix.Backend
             {
                 alarm.User = FindUser(alarm.UserId);
                 alarm.Location = Locations.FirstOrDefault(l => l.Id == alarm.LocationId);
-                alarm.Device = Devices.FirstOrDefault(d => d.Id == alarm.DeviceId);
                 alarm.AlarmUpdates = AlarmUpdates.Where(u => u.AlarmId == alarm.Id).Select(Full).ToList();
             }
             return alarm;

@@ -29,7 +29,6 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 		static bool _registered;
 		WebApplication _backend;
 
-		public int Port { get; private set; }
 		public string DataFolder { get; private set; }
 
 		/// <summary>
@@ -42,7 +41,7 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 			var install = !Directory.Exists(dataFolder);
 			Directory.CreateDirectory(dataFolder);
 			Environment.SetEnvironmentVariable("HOME", dataFolder);
-			var phone = new Phone { Port = port, DataFolder = dataFolder };
+			var phone = new Phone { DataFolder = dataFolder };
 			phone._backend = IxvoNix.Backend.BackendServer.Start(port);
 			Plugin.Geolocator.CrossGeolocator.Current.Position = null;
 			lock (WindowsAzure.Messaging.NotificationHub.Registrations)
@@ -150,7 +149,7 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 					OnUi(() => Shown<AdapterView>(args[0]).PerformItemClick(int.Parse(args[1])));
 					break;
 				case "page":
-					OnUi(() => All(Host.Top.Content).OfType<global::Android.Support.V4.View.ViewPager>().First().CurrentItem = int.Parse(args[0]));
+					OnUi(() => Visible(Host.Top.Content).OfType<global::Android.Support.V4.View.ViewPager>().First().CurrentItem = int.Parse(args[0]));
 					break;
 				case "menu":
 					OnUi(() =>
@@ -318,16 +317,6 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 			return data;
 		}
 
-		static IEnumerable<View> All(View view)
-		{
-			if (view == null)
-				yield break;
-			yield return view;
-			foreach (var child in view.Children)
-				foreach (var v in All(child))
-					yield return v;
-		}
-
 		/// <summary>The view of that id that the user can see on the top screen.</summary>
 		static T Shown<T>(string idName) where T : View
 		{
@@ -448,8 +437,8 @@ beacon UUID MAJOR MINOR METRES [...] (none: no beacon) | alarms | restart | help
 				case global::Android.Support.V4.View.ViewPager pager:
 					s += " page " + pager.CurrentItem;
 					break;
-				case global::Android.Support.Design.Widget.TabLayout tabs when (tabs.Pager ?? tabs.Parent as global::Android.Support.V4.View.ViewPager)?.Adapter is global::Android.Support.V4.View.PagerAdapter adapter:
-					var current = (tabs.Pager ?? (global::Android.Support.V4.View.ViewPager)tabs.Parent).CurrentItem;
+				case global::Android.Support.Design.Widget.TabLayout tabs when (tabs.Parent as global::Android.Support.V4.View.ViewPager)?.Adapter is global::Android.Support.V4.View.PagerAdapter adapter:
+					var current = ((global::Android.Support.V4.View.ViewPager)tabs.Parent).CurrentItem;
 					s += string.Concat(Enumerable.Range(0, adapter.Count).Select(i => " " + (i == current ? "[" + adapter.GetPageTitleFormatted(i) + "]" : adapter.GetPageTitleFormatted(i).ToString())));
 					break;
 			}

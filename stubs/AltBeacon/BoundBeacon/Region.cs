@@ -1,7 +1,5 @@
 // Stand-in for AltBeaconOrg.BoundBeacon.Region of the AltBeacon library binding: a named set of
 // beacons; a null identifier matches any value.
-using System.Collections.Generic;
-
 namespace AltBeaconOrg.BoundBeacon
 {
 	public class Region : Java.Lang.Object
@@ -18,9 +16,10 @@ namespace AltBeaconOrg.BoundBeacon
 
 		public bool MatchesBeacon(Beacon beacon)
 		{
+			Identifier[] beaconIds = { beacon.Id1, beacon.Id2, beacon.Id3 };
 			for (int i = 0; i < identifiers.Length; i++)
 			{
-				if (identifiers[i] != null && (i >= beacon.Identifiers.Count || !identifiers[i].Equals(beacon.Identifiers[i])))
+				if (identifiers[i] != null && !identifiers[i].Equals(beaconIds[i]))
 					return false;
 			}
 			return true;

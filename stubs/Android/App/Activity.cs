@@ -1,5 +1,5 @@
 // Stand-in for Android.App.Activity of Mono.Android: content view, lifecycle (driven by the phone's
-// host, Android.Host.Host), results, options menu, permissions and the UI thread.
+// host, Android.Host), results, options menu, permissions and the UI thread.
 using System;
 using System.Linq;
 using Android.Content;
@@ -10,7 +10,7 @@ using Android.Views;
 
 namespace Android.App
 {
-	public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+	public enum Result { Canceled = 0, Ok = -1 }
 
 	public class Activity : ContextThemeWrapper
 	{
@@ -26,13 +26,9 @@ namespace Android.App
 
 		internal enum Lifecycle { None, Created, Started, Resumed, Paused, Stopped, Destroyed }
 
-		public Activity() { }
-		public Activity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
-
 		public Intent Intent { get; set; }
 		public string Title { get; set; }
 		public bool IsFinishing { get; private set; }
-		public Application Application => Host.Application;
 		public FragmentManager FragmentManager => _fragmentManager ??= new FragmentManager(this);
 		public LayoutInflater LayoutInflater => new LayoutInflater(this);
 		public MenuInflater MenuInflater => new MenuInflater();
@@ -113,10 +109,8 @@ namespace Android.App
 
 		public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-		public void InvalidateOptionsMenu() => OptionsMenu = null;
 
-		public virtual void SetContentView(int layoutResId) => Content = Host.Res.Inflate(this, layoutResId, null);
-		public virtual void SetContentView(View view) => Content = view;
+		public virtual void SetContentView(int layoutResId) => Content = Host.Res.Inflate(this, layoutResId);
 		public View FindViewById(int id) => Content?.FindViewById(id);
 		public T FindViewById<T>(int id) where T : View => Content?.FindViewById<T>(id);
 

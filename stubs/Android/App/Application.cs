@@ -12,7 +12,6 @@ namespace Android.App
 	{
 		internal readonly List<IActivityLifecycleCallbacks> Callbacks = new List<IActivityLifecycleCallbacks>();
 
-		public Application() { }
 		public Application(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
 		public static Context Context => Android.Host.Application;
@@ -37,9 +36,6 @@ namespace Android.App
 
 	public class Service : ContextWrapper
 	{
-		public Service() { }
-		public Service(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
-
 		public virtual void OnCreate() { }
 	}
 }

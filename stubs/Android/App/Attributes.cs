@@ -10,36 +10,17 @@ namespace Android.App
 		public string Name { get; set; }
 		public bool MainLauncher { get; set; }
 		public string Icon { get; set; }
-		public string Theme { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly)]
 	public sealed class ApplicationAttribute : Attribute
 	{
 		public string Label { get; set; }
-		public string Icon { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ServiceAttribute : Attribute
 	{
-		public string Name { get; set; }
-		public bool Exported { get; set; }
-	}
-
-	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
-	public sealed class MetaDataAttribute : Attribute
-	{
-		public MetaDataAttribute(string name) { Name = name; }
-		public string Name { get; }
-		public string Value { get; set; }
-	}
-
-	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
-	public sealed class UsesPermissionAttribute : Attribute
-	{
-		public UsesPermissionAttribute(string name) { Name = name; }
-		public string Name { get; }
 	}
 }
 
@@ -50,7 +31,6 @@ namespace Android.Content
 	{
 		public bool Enabled { get; set; }
 		public bool Exported { get; set; }
-		public string Name { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -59,6 +39,5 @@ namespace Android.Content
 		public IntentFilterAttribute(string[] actions) { Actions = actions; }
 		public string[] Actions { get; }
 		public string[] Categories { get; set; }
-		public int Priority { get; set; }
 	}
 }

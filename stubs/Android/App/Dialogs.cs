@@ -31,11 +31,7 @@ namespace Android.App
 		internal virtual void Press(int number) { }
 	}
 
-	public class DialogClickEventArgs : EventArgs
-	{
-		public DialogClickEventArgs(int which) { Which = which; }
-		public int Which { get; }
-	}
+	public class DialogClickEventArgs : EventArgs { }
 
 	public class AlertDialog : Dialog
 	{
@@ -57,7 +53,7 @@ namespace Android.App
 		internal override void Press(int number)
 		{
 			var button = _buttons[number];
-			button.Handler?.Invoke(this, new DialogClickEventArgs(-number));
+			button.Handler?.Invoke(this, new DialogClickEventArgs());
 			Dismiss();
 		}
 
@@ -71,9 +67,7 @@ namespace Android.App
 			public Builder SetMessage(string message) { _dialog.SetMessage(message); return this; }
 			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.SetButton(text, handler); return this; }
 			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.SetButton2(text, handler); return this; }
-			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.SetButton3(text, handler); return this; }
 			public AlertDialog Create() => _dialog;
-			public AlertDialog Show() { _dialog.Show(); return _dialog; }
 		}
 	}
 

@@ -7,7 +7,6 @@ namespace Android.App
 	public class Fragment : Host.FragmentBase
 	{
 		public Activity Activity => Host_;
-		public FragmentManager FragmentManager => Host_?.FragmentManager;
 	}
 
 	public class DialogFragment : Fragment
@@ -18,14 +17,11 @@ namespace Android.App
 
 		public void Show(FragmentManager manager, string tag)
 		{
-			Tag = tag;
 			manager.Activity.Attach(this, null);
 		}
 
 		internal override void CreateView() => Dialog = OnCreateDialog(null);
 		internal override void Started() => Dialog?.Show();
-
-		public void Dismiss() => Dialog?.Dismiss();
 	}
 
 	public class FragmentManager : Java.Lang.Object
@@ -35,6 +31,5 @@ namespace Android.App
 		internal Activity Activity { get; }
 
 		public T FindFragmentById<T>(int id) where T : Fragment => Activity.Fragments.OfType<T>().FirstOrDefault(f => f.Id == id);
-		public T FindFragmentByTag<T>(string tag) where T : Fragment => Activity.Fragments.OfType<T>().FirstOrDefault(f => f.Tag == tag);
 	}
 }

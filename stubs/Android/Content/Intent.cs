@@ -8,17 +8,13 @@ namespace Android.Content
 	public enum ActivityFlags
 	{
 		NewTask = 0x10000000,
-		ClearTop = 0x04000000,
-		SingleTop = 0x20000000,
 		ClearTask = 0x00008000,
-		ReorderToFront = 0x00020000,
 	}
 
 	public class Intent : Java.Lang.Object
 	{
 		public const string ActionView = "android.intent.action.VIEW";
 		public const string ActionDial = "android.intent.action.DIAL";
-		public const string ActionCall = "android.intent.action.CALL";
 		public const string ActionSendto = "android.intent.action.SENDTO";
 
 		readonly Bundle _extras = new Bundle();
@@ -35,22 +31,16 @@ namespace Android.Content
 
 		public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
 		public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
-		public Intent SetAction(string action) { Action = action; return this; }
-		public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
 
 		// As on Android, Extras is a copy: changing it leaves the intent's extras as they are.
 		public Bundle Extras => _extras.IsEmpty ? null : new Bundle(_extras);
 
 		public Intent PutExtra(string name, object value) { _extras.Put(name, value); return this; }
-		public Intent PutExtras(Bundle extras) { _extras.PutAll(extras); return this; }
 		public void RemoveExtra(string name) => _extras.Remove(name);
-		public bool HasExtra(string name) => _extras.ContainsKey(name);
 		public string GetStringExtra(string name) => _extras.GetString(name);
 		public int GetIntExtra(string name, int defaultValue) => _extras.GetInt(name, defaultValue);
-		public long GetLongExtra(string name, long defaultValue) => _extras.Get(name) is long l ? l : defaultValue;
 		public double GetDoubleExtra(string name, double defaultValue) => _extras.Get(name) is double d ? d : defaultValue;
 		public bool GetBooleanExtra(string name, bool defaultValue) => _extras.GetBoolean(name, defaultValue);
-		public T GetParcelableExtra<T>(string name) where T : class => _extras.Get(name) as T;
 		public object GetParcelableExtra(string name) => _extras.Get(name);
 
 		public override string ToString()

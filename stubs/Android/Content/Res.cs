@@ -7,12 +7,6 @@ namespace Android.Content.Res
 {
 	public class Resources : Java.Lang.Object
 	{
-		internal static readonly Resources Instance = new Resources();
-
-		public string GetString(int id) => Host.Res.GetString(id);
-		public string[] GetStringArray(int id) => Host.Res.GetStringArray(id);
-		public int GetColor(int id) => Host.Res.GetColor(id);
-
 		public class NotFoundException : Exception
 		{
 			public NotFoundException(string message) : base(message) { }

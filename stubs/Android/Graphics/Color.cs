@@ -9,16 +9,9 @@ namespace Android.Graphics
 
 		public Color(int argb) { _argb = argb; }
 
-		public byte A => (byte)(_argb >> 24);
-		public byte R => (byte)(_argb >> 16);
-		public byte G => (byte)(_argb >> 8);
-		public byte B => (byte)_argb;
-
 		public static Color Red => new Color(unchecked((int)0xffff0000));
 		public static Color DarkRed => new Color(unchecked((int)0xff8b0000));
 		public static Color White => new Color(unchecked((int)0xffffffff));
-		public static Color Black => new Color(unchecked((int)0xff000000));
-		public static Color Transparent => new Color(0);
 
 		public static Color Rgb(int red, int green, int blue) => new Color(unchecked((int)0xff000000) | red << 16 | green << 8 | blue);
 
@@ -28,8 +21,6 @@ namespace Android.Graphics
 			var value = uint.Parse(hex, NumberStyles.HexNumber);
 			return new Color(unchecked((int)(hex.Length == 6 ? 0xff000000 | value : value)));
 		}
-
-		public int ToArgb() => _argb;
 
 		public static implicit operator int(Color color) => color._argb;
 

@@ -1,6 +1,5 @@
 // Part of the phone stand-in (no Android counterpart class): what Android.App.Fragment and
 // Android.Support.V4.App.Fragment share: attachment to an activity and the lifecycle that follows it.
-using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -17,12 +16,8 @@ namespace Android
 			internal Activity.Lifecycle State;
 
 			public View View { get; private set; }
-			public bool IsAdded => Host_ != null && State != Activity.Lifecycle.Destroyed;
-			public Bundle Arguments { get; set; }
-			public string Tag { get; internal set; }
 			public int Id { get; internal set; }
 			public Context Context => Host_;
-			public Android.Content.Res.Resources Resources => Android.Content.Res.Resources.Instance;
 
 			public virtual void OnCreate(Bundle savedInstanceState) { }
 			public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
@@ -32,7 +27,6 @@ namespace Android
 			public virtual void OnStop() { }
 			public virtual void OnDestroyView() { }
 			public virtual void OnDestroy() { }
-			public virtual void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data) { }
 
 			public string GetString(int resId) => Host.Res.GetString(resId);
 			public string GetString(int resId, params object[] formatArgs) => Host.Res.GetString(resId, formatArgs);
@@ -53,7 +47,6 @@ namespace Android
 			}
 
 			internal virtual void Started() { }
-			internal virtual void Stopped() { }
 
 			internal void MoveTo(Activity.Lifecycle target)
 			{
@@ -87,7 +80,6 @@ namespace Android
 				{
 					State = Activity.Lifecycle.Stopped;
 					OnStop();
-					Stopped();
 				}
 				if (target == Activity.Lifecycle.Destroyed)
 				{

@@ -1,5 +1,5 @@
 // Part of the phone stand-in (no Android counterpart class): what Android's system does for the app:
-// the activity stack and its lifecycle, services, broadcasts, permissions, connectivity, focus and
+// the activity stack and its lifecycle, system services, broadcasts, permissions, connectivity, focus and
 // what the user sees (dialogs, toasts, notifications, started external intents, alarms).
 using System;
 using System.Collections.Concurrent;
@@ -183,15 +183,6 @@ namespace Android
 			Dialogs.RemoveAll(d => d.Context == a);
 		}
 
-		public static void StartService(Intent intent)
-		{
-			Loop.Post(() =>
-			{
-				var service = (Service)Activator.CreateInstance(intent.Component);
-				service.OnCreate();
-			});
-		}
-
 		/// <summary>Delivers a broadcast on the UI thread: explicit ones to their receiver class, others by action.</summary>
 		public static void SendBroadcast(Intent intent)
 		{
@@ -211,7 +202,6 @@ namespace Android
 		}
 
 		internal static void RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Receivers.Add((receiver, filter));
-		internal static void UnregisterReceiver(BroadcastReceiver receiver) => Receivers.RemoveAll(r => r.Receiver == receiver);
 
 		internal static object GetSystemService(string name)
 		{

@@ -1,6 +1,6 @@
 // Part of the phone stand-in (no Android counterpart class): the app's compiled resources, read
 // from the generated Resource class (id <-> name) and the Resources/ XML copied to the output:
-// strings (Android's %1$s / %d forms), colours, arrays, the manifest's permissions, layouts and menus.
+// strings (Android's %1$s / %1$d forms), colours, the manifest's permissions, layouts and menus.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -26,11 +26,9 @@ namespace Android
 			readonly Dictionary<(string, string), int> _ids = new Dictionary<(string, string), int>();
 			readonly Dictionary<string, string> _strings = new Dictionary<string, string>();
 			readonly Dictionary<string, string> _colors = new Dictionary<string, string>();
-			readonly Dictionary<string, string[]> _arrays = new Dictionary<string, string[]>();
 			readonly Dictionary<string, Type> _types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 			readonly string _dir;
 
-			public string PackageName { get; }
 			public HashSet<string> Permissions { get; } = new HashSet<string>();
 
 			public ResourceTable(Assembly app)
@@ -49,26 +47,16 @@ namespace Android
 						var name = (string)e.Attribute("name");
 						switch (e.Name.LocalName)
 						{
-							case "string": _strings[name] = Unescape(e.Value); break;
+							case "string": _strings[name] = e.Value.Trim(); break;
 							case "color": _colors[name] = e.Value.Trim(); break;
-							case "string-array": case "array": _arrays[name] = e.Elements("item").Select(i => Unescape(i.Value)).ToArray(); break;
 						}
 					}
 				var manifest = XDocument.Load(Path.Combine(_dir, "AndroidManifest.xml")).Root;
-				PackageName = (string)manifest.Attribute("package");
 				foreach (var p in manifest.Elements("uses-permission"))
 					Permissions.Add((string)p.Attribute(A + "name"));
 				foreach (var t in typeof(ResourceTable).Assembly.GetTypes().Concat(app.GetTypes()))
 					if (t.FullName != null && !t.IsNested)
 						_types[t.FullName] = t;
-			}
-
-			static string Unescape(string s)
-			{
-				s = s.Trim();
-				if (s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"')
-					s = s.Substring(1, s.Length - 2);
-				return s.Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\n", "\n");
 			}
 
 			public string Name(int id) => _names.TryGetValue(id, out var n) ? n.Name : null;
@@ -88,72 +76,37 @@ namespace Android
 
 			public Android.Graphics.Color GetColor(int id) => Android.Graphics.Color.ParseColor(Lookup(_colors, "Color", id));
 
-			public string[] GetStringArray(int id) => _arrays[_names[id].Name];
-
-			/// <summary>Java's String.format for the forms Android strings use: %s %d %f %x with index, flags, width, precision; %% and %n.</summary>
-			public static string Format(string format, object[] args)
+			/// <summary>Java's String.format for the forms the app's strings use: %1$s and %1$d.</summary>
+			public static string Format(string format, object[] args) => Regex.Replace(format, @"%(\d+)\$([sd])", m =>
 			{
-				int next = 0;
-				return Regex.Replace(format, @"%(\d+\$)?([-0+,]*)(\d+)?(\.\d+)?([sdfx%n])", m =>
-				{
-					var conversion = m.Groups[5].Value;
-					if (conversion == "%")
-						return "%";
-					if (conversion == "n")
-						return "\n";
-					var arg = args[m.Groups[1].Success ? int.Parse(m.Groups[1].Value.TrimEnd('$')) - 1 : next++];
-					var flags = m.Groups[2].Value;
-					string text;
-					switch (conversion)
-					{
-						case "d": text = Convert.ToInt64(arg).ToString(flags.Contains(",") ? "#,0" : "0", CultureInfo.InvariantCulture); break;
-						case "x": text = Convert.ToInt64(arg).ToString("x"); break;
-						case "f": text = Convert.ToDouble(arg).ToString("F" + (m.Groups[4].Success ? m.Groups[4].Value.Substring(1) : "6"), CultureInfo.InvariantCulture); break;
-						default: text = arg is bool b ? (b ? "true" : "false") : arg?.ToString() ?? "null"; break;
-					}
-					var width = m.Groups[3].Success ? int.Parse(m.Groups[3].Value) : 0;
-					if (flags.Contains("-"))
-						return text.PadRight(width);
-					return flags.Contains("0") && conversion != "s" ? text.PadLeft(width, '0') : text.PadLeft(width);
-				});
-			}
+				var arg = args[int.Parse(m.Groups[1].Value) - 1];
+				return m.Groups[2].Value == "d" ? Convert.ToInt64(arg).ToString(CultureInfo.InvariantCulture) : arg?.ToString() ?? "null";
+			});
 
 			string Text(string value) => value != null && value.StartsWith("@string/") ? _strings[value.Substring(8)] : value;
 
 			XElement Load(string folder, int id) => XDocument.Load(Path.Combine(_dir, folder, _names[id].Name + ".xml")).Root;
 
-			public View Inflate(Context context, int layoutId, ViewGroup parent) => Build(context, Load("layout", layoutId), parent);
+			public View Inflate(Context context, int layoutId) => Build(context, Load("layout", layoutId));
 
-			View Build(Context context, XElement e, ViewGroup parent)
+			View Build(Context context, XElement e)
 			{
 				var tag = e.Name.LocalName;
 				if (tag == "include")
 				{
-					var included = Build(context, XDocument.Load(Path.Combine(_dir, "layout", ((string)e.Attribute("layout")).Substring(8) + ".xml")).Root, parent);
+					var included = Build(context, XDocument.Load(Path.Combine(_dir, "layout", ((string)e.Attribute("layout")).Substring(8) + ".xml")).Root);
 					Apply(included, e);
 					return included;
 				}
-				if (tag == "merge")
-				{
-					foreach (var child in e.Elements())
-						parent.AddView(Build(context, child, parent));
-					return parent;
-				}
 				if (tag == "fragment")
 					return BuildFragment(context, e);
-				if (!_types.TryGetValue(tag.Contains(".") ? JavaName(tag) : "Android.Widget." + tag, out var type)
-					&& !_types.TryGetValue("Android.Views." + tag, out type))
+				if (!_types.TryGetValue(tag.Contains(".") ? JavaName(tag) : "Android.Widget." + tag, out var type))
 					throw new InvalidOperationException("Binary XML: error inflating class " + tag);
 				var view = (View)Activator.CreateInstance(type, context);
-				view.XmlTag = tag.Split('.').Last();
 				Apply(view, e);
 				if (view is ViewGroup group)
 					foreach (var child in e.Elements())
-					{
-						var c = Build(context, child, group);
-						if (c != group)
-							group.AddView(c);
-					}
+						group.AddView(Build(context, child));
 				return view;
 			}
 
@@ -162,9 +115,9 @@ namespace Android
 
 			View BuildFragment(Context context, XElement e)
 			{
-				var name = (string)e.Attribute(A + "name") ?? (string)e.Attribute("class");
+				var name = (string)e.Attribute(A + "name");
 				var fragment = (FragmentBase)Activator.CreateInstance(_types[JavaName(name)]);
-				var container = new FrameLayout(context) { XmlTag = "fragment" };
+				var container = new FrameLayout(context);
 				Apply(container, e);
 				fragment.Id = container.Id;
 				((Activity)context).Attach(fragment, container);
@@ -180,11 +133,8 @@ namespace Android
 					{
 						case "id": view.Id = Id("Id", v.Substring(v.IndexOf('/') + 1)); break;
 						case "visibility": view.Visibility = v == "gone" ? ViewStates.Gone : v == "invisible" ? ViewStates.Invisible : ViewStates.Visible; break;
-						case "enabled": view.Enabled = v == "true"; break;
-						case "clickable": view.Clickable = v == "true"; break;
 						case "text" when view is TextView t: t.Text = Text(v); break;
 						case "hint" when view is TextView t: t.Hint = Text(v); break;
-						case "checked" when view is CompoundButton c: c.Checked = v == "true"; break;
 						case "src" when view is ImageView i: i.ImageResource = Id("Drawable", v.Substring(v.IndexOf('/') + 1)); break;
 					}
 				}

@@ -4,18 +4,10 @@ using Android.Runtime;
 
 namespace Java.Lang
 {
-	public class Object : IDisposable, IJavaObject
+	public class Object : IJavaObject
 	{
 		public Object() { }
 
 		public Object(IntPtr handle, JniHandleOwnership transfer) { }
-
-		public IntPtr Handle => IntPtr.Zero;
-
-		public virtual string JavaToString() => base.ToString();
-
-		public void Dispose() { Dispose(true); }
-
-		protected virtual void Dispose(bool disposing) { }
 	}
 }

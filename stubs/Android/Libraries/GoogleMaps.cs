@@ -1,7 +1,6 @@
 // Stand-in for Google Play services' maps (Xamarin.GooglePlayServices.Maps: Android.Gms.Maps and
 // Android.Gms.Maps.Model): a map that keeps its markers and camera for the device to print, and
 // passes the device's taps to its click listener.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
@@ -59,7 +58,7 @@ namespace Android.Gms.Maps
 			return marker;
 		}
 
-		public void AnimateCamera(CameraUpdate update) => CameraPosition = new CameraPosition(update.Target, update.Zoom);
+		public void AnimateCamera(CameraUpdate update) => CameraPosition = update.Position;
 
 		public void SetOnMapClickListener(IOnMapClickListener listener) => clickListener = listener;
 
@@ -80,19 +79,17 @@ namespace Android.Gms.Maps
 
 	public sealed class CameraUpdate : Java.Lang.Object
 	{
-		internal CameraUpdate(LatLng target, float zoom)
+		internal CameraUpdate(CameraPosition position)
 		{
-			Target = target;
-			Zoom = zoom;
+			Position = position;
 		}
 
-		internal LatLng Target { get; }
-		internal float Zoom { get; }
+		internal CameraPosition Position { get; }
 	}
 
 	public sealed class CameraUpdateFactory : Java.Lang.Object
 	{
-		public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate(latLng, zoom);
+		public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate(new CameraPosition(latLng, zoom));
 	}
 }
 
@@ -108,8 +105,6 @@ namespace Android.Gms.Maps.Model
 
 		public double Latitude { get; }
 		public double Longitude { get; }
-
-		public override string ToString() => FormattableString.Invariant($"lat/lng: ({Latitude},{Longitude})");
 	}
 
 	public sealed class MarkerOptions : Java.Lang.Object

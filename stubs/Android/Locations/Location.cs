@@ -6,9 +6,8 @@ namespace Android.Locations
 {
 	public class Location : Java.Lang.Object
 	{
-		public Location(string provider) { Provider = provider; }
+		public Location(string provider) { }
 
-		public string Provider { get; }
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
 

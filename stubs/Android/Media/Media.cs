@@ -4,7 +4,7 @@ using Android.Content;
 
 namespace Android.Media
 {
-	public enum RingtoneType { Ringtone = 1, Notification = 2, Alarm = 4, All = 7 }
+	public enum RingtoneType { All = 7 }
 
 	public class AudioAttributes : Java.Lang.Object { }
 

@@ -11,7 +11,6 @@ namespace Android.Net
 
 		public static Uri Parse(string uriString) => new Uri(uriString);
 
-		public string Scheme => _uri.IndexOf(':') < 0 ? null : _uri.Substring(0, _uri.IndexOf(':'));
 		public string SchemeSpecificPart => _uri.Substring(_uri.IndexOf(':') + 1);
 
 		public override string ToString() => _uri;

@@ -1,7 +1,7 @@
 // Stand-in for Android.OS.Build, Android.Manifest and Android.Provider.Settings of Mono.Android.
 namespace Android.OS
 {
-	public enum BuildVersionCodes { M = 23, N = 24, O = 26, P = 28 }
+	public enum BuildVersionCodes { O = 26, P = 28 }
 
 	public static class Build
 	{

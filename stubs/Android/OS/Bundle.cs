@@ -15,14 +15,11 @@ namespace Android.OS
 		public void PutAll(Bundle b) { foreach (var kv in b._map) _map[kv.Key] = kv.Value; }
 
 		public ICollection<string> KeySet() => _map.Keys;
-		public bool ContainsKey(string key) => _map.ContainsKey(key);
 		public object Get(string key) => _map.TryGetValue(key, out var v) ? v : null;
 		public string GetString(string key) => Get(key) as string;
 		public int GetInt(string key) => GetInt(key, 0);
 		public int GetInt(string key, int defaultValue) => Get(key) is int i ? i : defaultValue;
 		public bool GetBoolean(string key, bool defaultValue) => Get(key) is bool b ? b : defaultValue;
-		public void PutString(string key, string value) => _map[key] = value;
-		public void PutInt(string key, int value) => _map[key] = value;
 		public void Remove(string key) => _map.Remove(key);
 		public void Clear() => _map.Clear();
 	}

@@ -19,7 +19,6 @@ namespace Android.Support.V4.App
 	public class Fragment : Host.FragmentBase
 	{
 		public FragmentActivity Activity => (FragmentActivity)Host_;
-		public FragmentManager FragmentManager => Activity?.SupportFragmentManager;
 	}
 
 	public class FragmentManager : Java.Lang.Object
@@ -53,9 +52,8 @@ namespace Android.Support.V4.App
 
 			public Builder SetContentTitle(string title) { _notification.Title = title; return this; }
 			public Builder SetContentText(string text) { _notification.Text = text; return this; }
-			public Builder SetContentIntent(PendingIntent intent) { _notification.ContentIntent = intent; return this; }
-			public Builder SetAutoCancel(bool autoCancel) { if (autoCancel) _notification.Flags |= NotificationFlags.AutoCancel; return this; }
-			public Builder SetOngoing(bool ongoing) { if (ongoing) _notification.Flags |= NotificationFlags.OngoingEvent; return this; }
+			public Builder SetContentIntent(PendingIntent intent) => this;
+			public Builder SetAutoCancel(bool autoCancel) => this;
 			public Builder SetSmallIcon(int icon) => this;
 			public Builder SetColor(int argb) => this;
 			public Builder SetChannelId(string channelId) => this;
@@ -64,16 +62,8 @@ namespace Android.Support.V4.App
 			public Builder SetSound(Android.Net.Uri sound) => this;
 			public Builder SetPriority(int pri) => this;
 			public Builder SetDefaults(int defaults) => this;
-			public Builder SetStyle(Style style) => this;
 
 			public Notification Build() => _notification;
-		}
-
-		public abstract class Style : Java.Lang.Object { }
-
-		public class BigTextStyle : Style
-		{
-			public BigTextStyle BigText(string text) => this;
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Android support library v7 and design (Android.Support.V7.App / .Widget,
 // Android.Support.Design.Widget) of Xamarin: AppCompatActivity, its action bar, Toolbar, TabLayout.
-using System.Linq;
 using Android.Content;
 using Android.Views;
 
@@ -10,12 +9,11 @@ namespace Android.Support.V7.App
 	{
 		public ActionBar SupportActionBar { get; private set; }
 
-		public void SetSupportActionBar(Android.Support.V7.Widget.Toolbar toolbar) => SupportActionBar = new ActionBar { Toolbar = toolbar };
+		public void SetSupportActionBar(Android.Support.V7.Widget.Toolbar toolbar) => SupportActionBar = new ActionBar();
 	}
 
 	public class ActionBar : Java.Lang.Object
 	{
-		internal Android.Support.V7.Widget.Toolbar Toolbar;
 		internal bool HomeAsUp;
 
 		public void SetDisplayShowTitleEnabled(bool showTitle) { }
@@ -31,13 +29,9 @@ namespace Android.Support.V7.Widget
 
 namespace Android.Support.Design.Widget
 {
-	/// <summary>Tabs of the pager it is placed in (as a pager decor) or set up with.</summary>
+	/// <summary>Tabs of the pager it is placed in (as a pager decor).</summary>
 	public class TabLayout : ViewGroup
 	{
 		public TabLayout(Context context) : base(context) { }
-
-		internal Android.Support.V4.View.ViewPager Pager;
-
-		public void SetupWithViewPager(Android.Support.V4.View.ViewPager viewPager) => Pager = viewPager;
 	}
 }

@@ -5,6 +5,5 @@ namespace Android.Util
 	{
 		public static int Error(string tag, string msg) { System.Console.Error.WriteLine("E/" + tag + ": " + msg); return 0; }
 		public static int Info(string tag, string msg) { System.Console.Error.WriteLine("I/" + tag + ": " + msg); return 0; }
-		public static int Debug(string tag, string msg) { System.Console.Error.WriteLine("D/" + tag + ": " + msg); return 0; }
 	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for Android.Views.LayoutInflater / MenuInflater / IMenu / IMenuItem of Mono.Android:
-// layouts and menus are built from the app's resource XML by the phone's host.
+// Stand-in for Android.Views.LayoutInflater / MenuInflater / IMenu / IMenuItem, MotionEvent, GestureDetector
+// and InputMethodManager of Mono.Android: layouts and menus are built from the app's resource XML by the phone's host.
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
@@ -19,7 +19,7 @@ namespace Android.Views
 
 		public View Inflate(int resource, ViewGroup root, bool attachToRoot)
 		{
-			var view = Host.Res.Inflate(_context, resource, null);
+			var view = Host.Res.Inflate(_context, resource);
 			if (root != null && attachToRoot)
 			{
 				root.AddView(view);
@@ -32,13 +32,10 @@ namespace Android.Views
 	public interface IMenuItem
 	{
 		int ItemId { get; }
-		string TitleFormatted { get; }
 	}
 
 	public interface IMenu
 	{
-		int Size();
-		IMenuItem GetItem(int index);
 		IMenuItem FindItem(int id);
 	}
 
@@ -46,8 +43,6 @@ namespace Android.Views
 	{
 		internal readonly List<MenuItem> Items = new List<MenuItem>();
 
-		public int Size() => Items.Count;
-		public IMenuItem GetItem(int index) => Items[index];
 		public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
 	}
 
@@ -107,18 +102,16 @@ namespace Android.Views
 
 namespace Android.Views.InputMethods
 {
-	public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+	public enum HideSoftInputFlags { NotAlways = 2 }
 
 	public class InputMethodManager : Java.Lang.Object
 	{
-		/// <summary>Hides the keyboard when the token is the focused window's.</summary>
+		/// <summary>Hides the keyboard; true when it was shown.</summary>
 		public bool HideSoftInputFromInputMethod(Android.OS.IBinder token, HideSoftInputFlags flags)
 		{
 			var shown = Host.KeyboardShown;
 			Host.KeyboardShown = false;
 			return shown;
 		}
-
-		public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags) => HideSoftInputFromInputMethod(windowToken, flags);
 	}
 }

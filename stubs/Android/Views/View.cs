@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
-using Android.Runtime;
 
 namespace Android.Views
 {
@@ -12,10 +11,8 @@ namespace Android.Views
 
 	public class View : Java.Lang.Object
 	{
-		public View(Context context) { Context = context; }
-		public View(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+		public View(Context context) { }
 
-		public Context Context { get; internal set; }
 		public int Id { get; set; } = -1;
 		public ViewStates Visibility { get; set; }
 		public bool Enabled { get; set; } = true;
@@ -23,20 +20,15 @@ namespace Android.Views
 		public bool Focusable { get; set; }
 		public bool FocusableInTouchMode { get; set; }
 		public float Alpha { get; set; } = 1f;
-		public Java.Lang.Object Tag { get; set; }
 		public ViewGroup Parent { get; internal set; }
-		public ViewGroup.LayoutParams LayoutParameters { get; set; } = new ViewGroup.LayoutParams(-1, -2);
+		public ViewGroup.LayoutParams LayoutParameters { get; set; } = new ViewGroup.LayoutParams();
 		public ColorStateList BackgroundTintList { get; set; }
 		internal Color? BackgroundColor;
-		internal int BackgroundResource;
-		/// <summary>The XML tag it was inflated from (for the device's screen).</summary>
-		internal string XmlTag;
 		public Android.OS.IBinder WindowToken => new Android.OS.IBinder();
 
 		public event EventHandler Click;
 
 		public void SetBackgroundColor(Color color) => BackgroundColor = color;
-		public void SetBackgroundResource(int resid) => BackgroundResource = resid;
 
 		public bool PerformClick()
 		{
@@ -66,17 +58,11 @@ namespace Android.Views
 
 		internal override IEnumerable<View> Children => _children;
 
-		public int ChildCount => _children.Count;
-		public View GetChildAt(int index) => _children[index];
-
 		public virtual void AddView(View child)
 		{
 			child.Parent = this;
 			_children.Add(child);
 		}
-
-		public void RemoveView(View child) { _children.Remove(child); child.Parent = null; }
-		public void RemoveAllViews() { foreach (var c in _children) c.Parent = null; _children.Clear(); }
 
 		internal override View FindViewTraversal(int id)
 		{
@@ -93,17 +79,11 @@ namespace Android.Views
 
 		public class LayoutParams : Java.Lang.Object
 		{
-			public const int MatchParent = -1;
-			public const int WrapContent = -2;
-			public LayoutParams(int width, int height) { Width = width; Height = height; }
-			public int Width { get; set; }
 			public int Height { get; set; }
 		}
 	}
 
 	public class ContextThemeWrapper : ContextWrapper
 	{
-		public ContextThemeWrapper() { }
-		public ContextThemeWrapper(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 	}
 }

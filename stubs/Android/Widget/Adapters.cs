@@ -22,7 +22,6 @@ namespace Android.Widget
 		public abstract long GetItemId(int position);
 		public abstract View GetView(int position, View convertView, ViewGroup parent);
 		public virtual int GetItemViewType(int position) => 0;
-		public virtual int ViewTypeCount => 1;
 
 		public void NotifyDataSetChanged() => Changed?.Invoke();
 	}
@@ -108,35 +107,23 @@ namespace Android.Widget
 				if (Selected >= 0 && Selected != _notified)
 				{
 					_notified = Selected;
-					ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, Selected, Selected));
+					ItemSelected?.Invoke(this, new ItemSelectedEventArgs(Selected));
 				}
 			});
 		}
 
-		internal void PerformItemClick(int position)
-		{
-			var view = RawAdapter.GetView(position, null, this);
-			ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, position));
-		}
-
-		public int SelectedItemPosition => Selected;
+		internal void PerformItemClick(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
 
 		public class ItemClickEventArgs : EventArgs
 		{
-			public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
-			public AdapterView Parent { get; }
-			public View View { get; }
+			public ItemClickEventArgs(int position) { Position = position; }
 			public int Position { get; }
-			public long Id { get; }
 		}
 
 		public class ItemSelectedEventArgs : EventArgs
 		{
-			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
-			public AdapterView Parent { get; }
-			public View View { get; }
+			public ItemSelectedEventArgs(int position) { Position = position; }
 			public int Position { get; }
-			public long Id { get; }
 		}
 	}
 

@@ -1,7 +1,6 @@
 // Stand-in for the Android.Widget views of Mono.Android: layouts, text, buttons, images, toggles.
 using System;
 using Android.Content;
-using Android.Graphics;
 using Android.Views;
 
 namespace Android.Widget
@@ -10,7 +9,6 @@ namespace Android.Widget
 	public class RelativeLayout : ViewGroup { public RelativeLayout(Context context) : base(context) { } }
 	public class FrameLayout : ViewGroup { public FrameLayout(Context context) : base(context) { } }
 	public class ScrollView : FrameLayout { public ScrollView(Context context) : base(context) { } }
-	public class ProgressBar : View { public ProgressBar(Context context) : base(context) { } }
 
 	public class TextView : View
 	{
@@ -24,20 +22,17 @@ namespace Android.Widget
 			set
 			{
 				_text = value ?? "";
-				TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(_text));
+				TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs());
 			}
 		}
 
 		public string Hint { get; set; }
-		internal Color? TextColor;
 
 		public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
-
-		public void SetTextColor(Color color) => TextColor = color;
 	}
 
-	public class EditText : TextView { public EditText(Context context) : base(context) { Focusable = true; } }
-	public class Button : TextView { public Button(Context context) : base(context) { Clickable = true; } }
+	public class EditText : TextView { public EditText(Context context) : base(context) { } }
+	public class Button : TextView { public Button(Context context) : base(context) { } }
 
 	public class CompoundButton : Button
 	{
@@ -53,17 +48,13 @@ namespace Android.Widget
 				if (_checked == value)
 					return;
 				_checked = value;
-				CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+				CheckedChange?.Invoke(this, new CheckedChangeEventArgs());
 			}
 		}
 
 		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
-		public class CheckedChangeEventArgs : EventArgs
-		{
-			public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
-			public bool IsChecked { get; }
-		}
+		public class CheckedChangeEventArgs : EventArgs { }
 	}
 
 	public class CheckBox : CompoundButton { public CheckBox(Context context) : base(context) { } }
@@ -78,7 +69,7 @@ namespace Android.Widget
 		public void SetImageResource(int resId) => ImageResource = resId;
 	}
 
-	public class ImageButton : ImageView { public ImageButton(Context context) : base(context) { Clickable = true; } }
+	public class ImageButton : ImageView { public ImageButton(Context context) : base(context) { } }
 
 	public enum ToastLength { Short = 0, Long = 1 }
 
@@ -87,7 +78,6 @@ namespace Android.Widget
 		string _text;
 
 		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast { _text = text };
-		public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast { _text = context.GetString(resId) };
 
 		public void Show() => Android.Host.Toasts.Enqueue(_text);
 	}
@@ -95,11 +85,7 @@ namespace Android.Widget
 
 namespace Android.Text
 {
-	public class TextChangedEventArgs : EventArgs
-	{
-		public TextChangedEventArgs(string text) { Text = text; }
-		public string Text { get; }
-	}
+	public class TextChangedEventArgs : EventArgs { }
 }
 
 namespace Android

@@ -7,8 +7,6 @@ namespace Plugin.Geolocator.Abstractions
         public string SubThoroughfare { get; set; }
         public string PostalCode { get; set; }
         public string FeatureName { get; set; }
-        public string Locality { get; set; }
-        public string CountryName { get; set; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
     }

@@ -18,10 +18,10 @@ namespace Plugin.Geolocator
     {
         private static readonly Address[] Addresses =
         {
-            new Address { Thoroughfare = "Mill Lane", SubThoroughfare = "4", PostalCode = "4020", FeatureName = "Mill Lane 4", Locality = "Brookfield", CountryName = "Austria", Latitude = 48.3069, Longitude = 14.2858 },
-            new Address { Thoroughfare = "Harbour Road", SubThoroughfare = "17", PostalCode = "4020", FeatureName = "Harbour Road 17", Locality = "Brookfield", CountryName = "Austria", Latitude = 48.3105, Longitude = 14.2990 },
-            new Address { Thoroughfare = "Station Square", SubThoroughfare = "1", PostalCode = "4030", FeatureName = "Station Square 1", Locality = "Brookfield", CountryName = "Austria", Latitude = 48.2905, Longitude = 14.2913 },
-            new Address { Thoroughfare = "Orchard Street", SubThoroughfare = "23", PostalCode = "4040", FeatureName = "Orchard Street 23", Locality = "Brookfield", CountryName = "Austria", Latitude = 48.3201, Longitude = 14.2735 }
+            new Address { Thoroughfare = "Mill Lane", SubThoroughfare = "4", PostalCode = "4020", FeatureName = "Mill Lane 4", Latitude = 48.3069, Longitude = 14.2858 },
+            new Address { Thoroughfare = "Harbour Road", SubThoroughfare = "17", PostalCode = "4020", FeatureName = "Harbour Road 17", Latitude = 48.3105, Longitude = 14.2990 },
+            new Address { Thoroughfare = "Station Square", SubThoroughfare = "1", PostalCode = "4030", FeatureName = "Station Square 1", Latitude = 48.2905, Longitude = 14.2913 },
+            new Address { Thoroughfare = "Orchard Street", SubThoroughfare = "23", PostalCode = "4040", FeatureName = "Orchard Street 23", Latitude = 48.3201, Longitude = 14.2735 }
         };
 
         public Position Position { get; set; }

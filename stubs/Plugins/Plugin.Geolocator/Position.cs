@@ -3,10 +3,6 @@ namespace Plugin.Geolocator.Abstractions
 {
     public class Position
     {
-        public Position()
-        {
-        }
-
         public Position(double latitude, double longitude)
         {
             Latitude = latitude;

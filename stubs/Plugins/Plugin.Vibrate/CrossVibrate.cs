@@ -1,5 +1,4 @@
-// Stands in for Plugin.Vibrate: the phone has no motor here, so the last vibration asked for
-// is recorded for the device to show.
+// Stands in for Plugin.Vibrate: the phone has no motor here, so a vibration does nothing.
 using System;
 
 namespace Plugin.Vibrate
@@ -11,11 +10,8 @@ namespace Plugin.Vibrate
 
     public class Vibrate
     {
-        public TimeSpan? LastVibration { get; set; }
-
         public void Vibration(TimeSpan duration)
         {
-            LastVibration = duration;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -25,16 +24,6 @@ namespace IxvoNix.Tests.App
         {
             Backend("POST", "/api/alarmupdates", "{\"AlarmId\":" + Alarm()["Id"] + ",\"UserId\":\"u-" + user + "\",\"UpdateType\":0,\"Message\":\"" + message
                 + "\",\"TimeStamp\":\"" + DateTime.UtcNow.AddMinutes(-minutesAgo).ToString("o") + "\",\"Location\":{\"Latitude\":48.31,\"Longitude\":14.29}}", user);
-        }
-
-        /// <summary>Waits for the screen work that the app runs off the UI thread (Task.Run).</summary>
-        string Until(string text)
-        {
-            for (int i = 0; i < 50 && !Phone.Screen().Contains(text); i++)
-                Thread.Sleep(200);
-            var screen = Phone.Screen();
-            Assert.Contains(text, screen);
-            return screen;
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -14,16 +13,6 @@ namespace IxvoNix.Tests.App
         const string Reminder = "alarm \\d\\d:\\d\\d:\\d\\d PassiveAlarmReceiver message=Please check in, or the alarm goes off in 30 seconds. title=Your passive alarm will be activated action=PassiveTrigger alarmid=";
 
         string Active() => Backend("GET", "/api/passivealarms/getactive/u-anna", null, "anna");
-
-        /// <summary>Waits for the screen work that the app runs off the UI thread (Task.Run, timers).</summary>
-        string Until(string text)
-        {
-            for (int i = 0; i < 50 && !Phone.Screen().Contains(text); i++)
-                Thread.Sleep(200);
-            var screen = Phone.Screen();
-            Assert.Contains(text, screen);
-            return screen;
-        }
 
         [Fact]
         public void StartedPassiveAlarmCountsDownAndTheTimerCancelsIt()

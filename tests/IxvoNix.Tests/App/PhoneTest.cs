@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using IxvoNix.Device;
 using Xunit;
 
@@ -58,6 +59,16 @@ namespace IxvoNix.Tests.App
         {
             FirstLogin(user);
             return Run("tap btnFrom", "time 08:00", "tap btnTo", "time 17:00", "tap btnNext", "tap cbMonday", "tap btnFinish", "dialog 1", "dialog 1");
+        }
+
+        /// <summary>Waits for the screen work that the app runs off the UI thread (Task.Run, timers) to show the text.</summary>
+        protected string Until(string text)
+        {
+            for (int i = 0; i < 50 && !Phone.Screen().Contains(text); i++)
+                Thread.Sleep(200);
+            var screen = Phone.Screen();
+            Assert.Contains(text, screen);
+            return screen;
         }
 
         /// <summary>A call to the backend: the operator's routes, or the REST api with a user's token.</summary>
