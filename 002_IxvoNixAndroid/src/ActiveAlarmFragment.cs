@@ -182,6 +182,7 @@ namespace IxvoNix.Android
                 Toast.MakeText(Context, GetText(Resource.String.get_location_failed), ToastLength.Long).Show();
             }
 
+            _beacon = null;
             if (SettingsHelper.BeaconsEnabled)
             {
                 var closest = GlobalBeacon.Closest;

@@ -410,6 +410,8 @@ namespace IxvoNix.Android
         private async void CancelTimerAsync()
         {
             layoutNotification.Visibility = ViewStates.Invisible;
+            btnPassiveAlarm.Enabled = true;
+            btnPassiveAlarm.Alpha = 1f;
             try
             {
                 if (CountDown != null)

@@ -25,8 +25,8 @@ namespace IxvoNix.Android.Receivers
         LocationService _locationService = new LocationService();
         AlarmService _alarmService = new AlarmService();        
         Timer checkButttonClick = new Timer();
-        // Static and shared by all receiver instances; key 0 holds a press-down and key 1 a
-        // release.
+        // Static and shared by all receiver instances; each press-down or release is recorded
+        // under the next key, so key 0 holds the first down and key 1 the first release.
         static Dictionary<int, DateTime> TriggeredTime = new Dictionary<int, DateTime>();
 
         protected override void OnRequestAppCredentials(Context p0)
@@ -38,14 +38,12 @@ namespace IxvoNix.Android.Receivers
         {
             if (isDown)
             {
-                // Dictionary.Add throws if the key is already there, so a second down before the
-                // clear ends up in CheckClickType's catch as a toast.
-                TriggeredTime.Add(0, DateTime.Now);
+                TriggeredTime.Add(TriggeredTime.Count, DateTime.Now);
             }
 
             if (isUp)
             {
-                TriggeredTime.Add(1, DateTime.Now);
+                TriggeredTime.Add(TriggeredTime.Count, DateTime.Now);
             }
 
             CheckClickType(p0);
@@ -60,8 +58,8 @@ namespace IxvoNix.Android.Receivers
         {
             try
             {
-                // FlicEvent picks the gesture: 0 fires on a single press and release, 2 fires only
-                // on a hold longer than 1 second.
+                // FlicEvent picks the gesture: 0 fires on a single press and release, 1 on a double
+                // click, 2 only on a hold longer than 1 second.
                 switch (SettingsHelper.FlicEvent)
                 {
                     case 0:
@@ -73,7 +71,7 @@ namespace IxvoNix.Android.Receivers
                         break;
 
                     case 1:
-                        // Only keys 0 and 1 exist, so the count can never reach 4.
+                        // Down, up, down, up.
                         if (TriggeredTime.Count == 4)
                         {
                             TriggerAlarm(context);

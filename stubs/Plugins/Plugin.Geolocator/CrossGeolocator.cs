@@ -1,5 +1,6 @@
 // Stands in for Plugin.Geolocator: the phone's GPS. Position is the fix the device sets (null:
-// no fix yet); addresses come from a small table of made-up streets, nearest entry first.
+// no fix yet); addresses come from a small table of made-up streets, the same places as the
+// backend seed's, nearest entry first.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,10 +19,11 @@ namespace Plugin.Geolocator
     {
         private static readonly Address[] Addresses =
         {
-            new Address { Thoroughfare = "Mill Lane", SubThoroughfare = "4", PostalCode = "4020", FeatureName = "Mill Lane 4", Latitude = 48.3069, Longitude = 14.2858 },
-            new Address { Thoroughfare = "Harbour Road", SubThoroughfare = "17", PostalCode = "4020", FeatureName = "Harbour Road 17", Latitude = 48.3105, Longitude = 14.2990 },
-            new Address { Thoroughfare = "Station Square", SubThoroughfare = "1", PostalCode = "4030", FeatureName = "Station Square 1", Latitude = 48.2905, Longitude = 14.2913 },
-            new Address { Thoroughfare = "Orchard Street", SubThoroughfare = "23", PostalCode = "4040", FeatureName = "Orchard Street 23", Latitude = 48.3201, Longitude = 14.2735 }
+            new Address { Thoroughfare = "Hauptstrasse", SubThoroughfare = "12", PostalCode = "4020", FeatureName = "Hauptstrasse 12, Brookfield", Latitude = 48.3051, Longitude = 14.2862 },
+            new Address { Thoroughfare = "Hauptbahnhof", PostalCode = "4020", FeatureName = "Hauptbahnhof, Brookfield", Latitude = 48.2904, Longitude = 14.2913 },
+            new Address { Thoroughfare = "Marktplatz", SubThoroughfare = "3", PostalCode = "4020", FeatureName = "Marktplatz 3, Brookfield", Latitude = 48.3069, Longitude = 14.2851 },
+            new Address { Thoroughfare = "Am Hauptplatz", SubThoroughfare = "7", PostalCode = "4040", FeatureName = "Am Hauptplatz 7, Millbrook", Latitude = 48.3180, Longitude = 14.2735 },
+            new Address { Thoroughfare = "Lindenweg", SubThoroughfare = "5", PostalCode = "4040", FeatureName = "Lindenweg 5, Millbrook", Latitude = 48.3125, Longitude = 14.2790 }
         };
 
         public Position Position { get; set; }

@@ -35,7 +35,7 @@ namespace IxvoNix.Tests.App
             Assert.Contains("BtnAlarm ImageButton image ic_stop", screen);
             var alarm = Alarm();
             Assert.Equal(48.3051, (double)alarm["Location"]["Latitude"]);
-            Assert.Equal("Mill Lane 4, 4020", (string)alarm["Location"]["Address"]);
+            Assert.Equal("Hauptstrasse 12, 4020", (string)alarm["Location"]["Address"]);
 
             Confirm("carl", 0, "Coming too");
             Confirm("ben", 5, "On my way");

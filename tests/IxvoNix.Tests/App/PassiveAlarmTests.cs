@@ -26,7 +26,7 @@ namespace IxvoNix.Tests.App
             Assert.Contains("== NewPassiveActivity", Run("tap btnContinue"));
             screen = Run("tap btnDuration", "time 00:01", "type txtComment Checking the cellar", "tap btnContinue");
             Assert.Contains("textViewDuration TextView \"0 h 1 min\"", screen);
-            Assert.Contains("textViewLocation TextView \"Mill Lane 4, 4020\"", screen);
+            Assert.Contains("textViewLocation TextView \"Hauptstrasse 12, 4020\"", screen);
             Assert.Contains("textViewComment TextView \"Checking the cellar\"", screen);
 
             screen = Run("tap imageButtonStartPassiveAlarm");
@@ -40,6 +40,7 @@ namespace IxvoNix.Tests.App
             Assert.Contains("dialog \"Cancel passive alarm\"", Run("tap tvTimer"));
             screen = Run("dialog 1");
             Assert.DoesNotContain("tvTimer", screen);
+            Assert.Contains("btnPassiveAlarm ImageButton image micromidebexpassive_fixedWhitev5\n", screen);
             Assert.DoesNotMatch(Reminder, screen);
             Assert.Equal("", Active());
         }

@@ -28,9 +28,10 @@ namespace IxvoNix.Tests.App
         /// <summary>Waits for what the app does off the UI thread (the hub's messages, registrations in a task).</summary>
         void Until(Func<bool> done)
         {
-            for (int i = 0; i < 100 && !done(); i++)
+            bool ok = false;
+            for (int i = 0; i < 100 && !(ok = done()); i++)
                 Thread.Sleep(200);
-            Assert.True(done(), Phone.Screen());
+            Assert.True(ok, Phone.Screen());
         }
 
         [Fact]
@@ -69,13 +70,16 @@ namespace IxvoNix.Tests.App
         }
 
         [Fact]
-        public void FlicPressRaisesAnAlarmWithThePosition()
+        public void FlicPressAndDoubleClickRaiseAnAlarmWithThePosition()
         {
             LoginToMain("anna");
             var screen = Run("gps 48.3051 14.2862", "flic down", "flic up");
             Assert.Contains("BtnAlarm ImageButton image ic_stop", screen);
             var alarm = JArray.Parse(Backend("GET", "/api/alarms/user/u-anna", null, "anna")).Single();
             Assert.Equal(48.3051, (double)alarm["Location"]["Latitude"]);
+            Run("tap BtnAlarm", "menu menuIntegration", "select spTriggerType 1", "tap btnIntegrationSave", "flic down", "flic up");
+            Assert.Contains("BtnAlarm ImageButton image ic_stop", Run("flic down", "flic up"));
+            Assert.Equal(2, JArray.Parse(Backend("GET", "/api/alarms/user/u-anna", null, "anna")).Count);
             Run("tap BtnAlarm");
         }
 
@@ -106,6 +110,8 @@ namespace IxvoNix.Tests.App
             Assert.Equal(alarm["Id"], JObject.Parse(Backend("GET", "/api/alarmbeacons?id1=" + Uuid + "&id2=1&id3=3", null, "anna"))["AlarmId"]);
             Run("tap BtnAlarm", "beacon");
             Assert.Null(GlobalBeacon.Closest);
+            Assert.DoesNotContain("The nearest beacon has changed.", Run("tap BtnAlarm"));
+            Run("tap BtnAlarm");
             screen = Run("menu menuIntegration", "tap beaconsEnabled", "tap btnIntegrationSave", "beacon " + Uuid + " 1 2 3.5");
             Assert.DoesNotContain("notification 0", screen);
             Assert.Null(GlobalBeacon.Closest);

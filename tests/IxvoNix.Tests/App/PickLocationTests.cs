@@ -13,9 +13,9 @@ namespace IxvoNix.Tests.App
         {
             LoginToMain("anna");
             Run("gps 48.3051 14.2862", "page 1", "tap btnPassiveAlarm", "tap btnLocation");
-            Assert.Contains("map: marker 48.3105,14.299 \"Location\"; camera 48.3105,14.299 zoom 15", Run("map 48.3105 14.2990"));
-            Assert.Contains("btnLocation Button \"Harbour Road 17, 4020\"", Run("tap btnConfirmLocation"));
-            Assert.Contains("btnLocation Button \"Mill Lane 4, 4020\"", Run("tap btnLocation", "tap btnCurrentLocation"));
+            Assert.Contains("map: marker 48.3125,14.279 \"Location\"; camera 48.3125,14.279 zoom 15", Run("map 48.3125 14.2790"));
+            Assert.Contains("btnLocation Button \"Lindenweg 5, 4040\"", Run("tap btnConfirmLocation"));
+            Assert.Contains("btnLocation Button \"Hauptstrasse 12, 4020\"", Run("tap btnLocation", "tap btnCurrentLocation"));
 
             var screen = Run("tap btnLocation", "type txtSearch Nowhere");
             Assert.DoesNotContain("lvSearch", screen);
@@ -23,7 +23,7 @@ namespace IxvoNix.Tests.App
             screen = Run("type txtSearch Haupt");
             Assert.Contains("lvSearch ListView 3 rows\n  [0] \"Hauptstrasse 12, Brookfield\"\n  [1] \"Hauptbahnhof, Brookfield\"\n  [2] \"Am Hauptplatz 7, Millbrook\"", screen);
             Assert.Contains("map: marker 48.2904,14.2913 \"Location\"; camera 48.2904,14.2913 zoom 15", Run("item lvSearch 1"));
-            Assert.Contains("btnLocation Button \"Station Square 1, 4030\"", Run("tap btnConfirmLocation"));
+            Assert.Contains("btnLocation Button \"Hauptbahnhof, 4020\"", Run("tap btnConfirmLocation"));
         }
     }
 }

@@ -70,7 +70,7 @@ namespace IxvoNix.Tests.Backend
                 Message = message,
                 UserId = UserInfo.Id,
                 TimeStamp = DateTime.Now,
-                Location = new Location { Latitude = 48.3, Longitude = 14.28, Address = "Mill Lane 4" }
+                Location = new Location { Latitude = 48.3, Longitude = 14.28, Address = "Hauptstrasse 12" }
             };
         }
 
@@ -101,7 +101,7 @@ namespace IxvoNix.Tests.Backend
             var alarms = new AlarmService();
             await SignInAsync("ben@ixvonix.test", "ben123");
             var created = await alarms.CreateAlarmAsync(NewAlarm("help"));
-            Assert.Equal("Mill Lane 4", (await alarms.GetAlarmLocationAsync(created.Id)).Address);
+            Assert.Equal("Hauptstrasse 12", (await alarms.GetAlarmLocationAsync(created.Id)).Address);
 
             await SignInAsync("anna@ixvonix.test", "anna123");
             var row = Assert.Single(await alarms.GetAlarmsInboxAsync(UserInfo.Id));

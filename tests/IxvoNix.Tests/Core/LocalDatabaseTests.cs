@@ -36,7 +36,7 @@ namespace IxvoNix.Tests.Core
         [Fact]
         public async Task ActiveFiredAndCurrentPassiveAlarmsAreKeptApartAndRemovedAlone()
         {
-            var location = new Location { Id = 7, Address = "Mill Lane 4", Latitude = 48.3, Longitude = 14.28 };
+            var location = new Location { Id = 7, Address = "Hauptstrasse 12", Latitude = 48.3, Longitude = 14.28 };
             await Store.SetAlarmAsync(new Alarm { Id = 1, AlarmType = AlarmType.Active, Message = "help", UserId = "u1", LocationId = 7, Location = location });
             await Store.SetPassiveAlarmAsync(new Alarm { Id = 2, AlarmType = AlarmType.Passive, Message = "fired", UserId = "u1" });
             await Store.SetCurrentPassiveAlarmAsync(new PassiveAlarm { Id = 3, Timer = TimeSpan.FromMinutes(15), LocationId = 7, Location = location, Enabled = true, AlarmId = 2 });
@@ -44,7 +44,7 @@ namespace IxvoNix.Tests.Core
             var active = await Store.GetAlarmAsync();
             Assert.Equal(1, active.Id);
             Assert.Equal("help", active.Message);
-            Assert.Equal("Mill Lane 4", active.Location.Address);
+            Assert.Equal("Hauptstrasse 12", active.Location.Address);
             Assert.Equal(2, (await Store.GetPassiveAlarmAsync()).Id);
             var current = await Store.GetCurrentPassiveAlarmAsync();
             Assert.Equal(3, current.Id);
