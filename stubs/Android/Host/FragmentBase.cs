@@ -87,6 +87,7 @@ namespace Android
 					if (View != null)
 						OnDestroyView();
 					OnDestroy();
+					Host_ = null;
 				}
 			}
 		}
