@@ -351,7 +351,7 @@ namespace IxvoNix.Android
                 TriggeredAlarm = alarm;
                 // LoadTriggeredAlarm runs on a worker thread from Task.Run, so every view change
                 // goes through RunOnUiThread.
-                Activity.RunOnUiThread(() =>
+                Activity?.RunOnUiThread(() =>
                 {
                     _btnAlarm.SetImageResource(Resource.Drawable.ic_stop);
                     _layActiveAlarm.SetBackgroundColor(_redBackgroundColor);
@@ -376,7 +376,7 @@ namespace IxvoNix.Android
                             // gives minutesAgo of 90.0.
                             var minutesAgo = (DateTime.Now - lastAlarmUpdate.TimeStamp.ToLocalTime()).TotalMinutes;
 
-                            Activity.RunOnUiThread(() =>
+                            Activity?.RunOnUiThread(() =>
                             {
                                 _layNotification.Visibility = ViewStates.Visible;
                                 _tvMessage.Text = GetString(Resource.String.last_contact, lastAlarmUpdate.UserName);
@@ -386,7 +386,7 @@ namespace IxvoNix.Android
                         }
                         else
                         {
-                            Activity.RunOnUiThread(() =>
+                            Activity?.RunOnUiThread(() =>
                             {
                                 _layNotification.Visibility = ViewStates.Invisible;
                             });
@@ -411,7 +411,7 @@ namespace IxvoNix.Android
             }
             else
             {
-                Activity.RunOnUiThread(() =>
+                Activity?.RunOnUiThread(() =>
                 {
                     _btnAlarm.SetImageResource(Resource.Drawable.ic_alert);
                     _layActiveAlarm.SetBackgroundColor(_backgroundColor);

@@ -505,7 +505,7 @@ namespace IxvoNix.Android
             {
                 TriggeredAlarm = triggeredAlarm;
 
-                Activity.RunOnUiThread(() =>
+                Activity?.RunOnUiThread(() =>
                 {
                     btnPassiveAlarm.SetImageResource(Resource.Drawable.micromidebexpassive_falling);
                     layPassiveAlarm.SetBackgroundColor(_redBackgroundColor);
@@ -515,7 +515,7 @@ namespace IxvoNix.Android
             }
             else
             {
-                Activity.RunOnUiThread(() =>
+                Activity?.RunOnUiThread(() =>
                 {
                     btnPassiveAlarm.SetImageResource(Resource.Drawable.micromidebexpassive_fixedWhitev5);
                     layPassiveAlarm.SetBackgroundColor(_backgroundColor);

@@ -59,6 +59,7 @@ namespace IxvoNix.Tests.App
             Assert.Equal("", Active());
 
             Run("page 0", "page 1");
+            Until("btnPassiveAlarm ImageButton image micromidebexpassive_fixedWhitev5\n");
             Run(start);
             screen = Run("back", "alarms");
             Assert.Contains("notification 2 \"Your passive alarm will be activated\" \"Please check in, or the alarm goes off in 30 seconds.\"", screen);
