@@ -38,7 +38,7 @@ namespace IxvoNix.Core.Services
 
         public async Task<bool> CheckForAccessAsync(string id)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", SettingsHelper.AuthToken);
 
             var requestUrl =
@@ -60,7 +60,7 @@ namespace IxvoNix.Core.Services
             }
             catch(Exception e)
             {
-                return true;
+                return false;
             }
 
             return false;

@@ -96,6 +96,14 @@ namespace IxvoNix.Tests.Backend
         }
 
         [Fact]
+        public async Task AnUnreachableServerGrantsNoAccess()
+        {
+            await SignInAsync("anna@ixvonix.test", "anna123");
+            await _backend.StopAsync();
+            Assert.False(await new UserService().CheckForAccessAsync(UserInfo.Id));
+        }
+
+        [Fact]
         public async Task AnAlarmReachesTheInboxOfGroupMembersOnlyAndIsTerminated()
         {
             var alarms = new AlarmService();
