@@ -53,12 +53,19 @@ namespace IxvoNix.Android
             _btnMessage.Click += BtnMessage_Click;
 
             // The extra is removed after parsing so it is not carried along with the intent once
-            // it has been read.
-            string jsonString = Intent.Extras.GetString("AlarmUpdate");
+            // it has been read. A screen rebuilt after a configuration change reads the update
+            // from its saved state.
+            string jsonString = savedInstanceState?.GetString("AlarmUpdate") ?? Intent.Extras.GetString("AlarmUpdate");
             _alarmUpdate = JsonConvert.DeserializeObject<AlarmUpdate>(jsonString);
             Intent.RemoveExtra("AlarmUpdate");
 
             SetupMap();
+        }
+
+        protected override void OnSaveInstanceState(Bundle outState)
+        {
+            base.OnSaveInstanceState(outState);
+            outState.PutString("AlarmUpdate", JsonConvert.SerializeObject(_alarmUpdate));
         }
 
         private void BtnMessage_Click(object sender, EventArgs e)

@@ -77,19 +77,20 @@ namespace IxvoNix.Android
             _layNotification.Visibility = ViewStates.Invisible;
             // Loading the stored alarm reads the database off the UI thread, so creating the view
             // does not wait on it.
-            Task.Run(() =>
+            Task.Run(async () =>
             {
                 try
                 {
-                    LoadTriggeredAlarm();
+                    await LoadTriggeredAlarm();
                 }
                 catch (System.Exception ex)
                 {
                     Log.Error("ActiveAlarmFragment", ex.Message);
-                    Toast.MakeText(Context, GetText(Resource.String.something_went_wrong), ToastLength.Long).Show();
+                    Activity?.RunOnUiThread(() => Toast.MakeText(Context, GetText(Resource.String.something_went_wrong), ToastLength.Long).Show());
                 }
             });
-            // The handler is subscribed here and removed in both OnPause and OnDestroyView.
+            // The handler is subscribed here and again in OnResume, and removed in both OnPause
+            // and OnDestroyView.
             UpdateUIEventHelper.UpdateUIChanged += UpdateUIEventHelper_UpdateUIChangedAsync;
             return view;
         }
@@ -142,6 +143,8 @@ namespace IxvoNix.Android
         {
             base.OnResume();
             StartTimer();
+            UpdateUIEventHelper.UpdateUIChanged -= UpdateUIEventHelper_UpdateUIChangedAsync;
+            UpdateUIEventHelper.UpdateUIChanged += UpdateUIEventHelper_UpdateUIChangedAsync;
         }
 
         private void BtnAlarmDetails_Click(object sender, EventArgs e)
@@ -337,13 +340,16 @@ namespace IxvoNix.Android
                         _layActiveAlarm.SetBackgroundColor(_redBackgroundColor);
                     }
                 }
-                _tvAlarmNotif.Visibility = ViewStates.Invisible;
+                else
+                {
+                    _tvAlarmNotif.Visibility = ViewStates.Invisible;
+                }
             }
             _btnAlarm.Enabled = true;
             _btnAlarm.Alpha = 1;
         }
 
-        private async void LoadTriggeredAlarm()
+        private async Task LoadTriggeredAlarm()
         {
             var alarm = await Core.LocalDatabase.LocalDatabase.GetAlarmAsync();
             if (alarm != null)
@@ -448,11 +454,11 @@ namespace IxvoNix.Android
                 }
                 else if ((minutesAgo % 60) == 0)
                 {
-                    text = GetString(Resource.String.hours_time, (minutesAgo % 60).ToString("#"));
+                    text = GetString(Resource.String.hours_time, (minutesAgo / 60).ToString("#"));
                 }
                 else
                 {
-                    text = GetString(Resource.String.hours_with_minutes_time, (minutesAgo / 60).ToString("#"), (minutesAgo % 60).ToString("#"));
+                    text = GetString(Resource.String.hours_with_minutes_time, System.Math.Floor(minutesAgo / 60).ToString("#"), (minutesAgo % 60).ToString("#"));
                 }
             }
             else

@@ -7,6 +7,7 @@ using Android.Gms.Maps.Model;
 using Android.OS;
 using Android.Support.V7.App;
 using Android.Support.V7.Widget;
+using Toolbar = Android.Support.V7.Widget.Toolbar;
 using Android.Views;
 using Android.Widget;
 using GoogleAutoComplete;

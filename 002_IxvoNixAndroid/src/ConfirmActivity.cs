@@ -62,8 +62,8 @@ namespace IxvoNix.Android
         }
         private void BtnSend_Click(object sender, EventArgs e)
         {
-            // Disabling the button blocks a second confirmation while one is in flight. It is
-            // never re-enabled here, so the screen can only be left by Finish or back navigation.
+            // Disabling the button blocks a second confirmation while one is in flight.
+            // ConfirmSelectedAlarm enables it again when nothing was sent.
             btnSend.Enabled = false;
             btnSend.Alpha = 0.5f;
 
@@ -123,7 +123,7 @@ namespace IxvoNix.Android
                     ClientId = SettingsHelper.ClientId
                 };
 
-                // A null result leaves the screen open with the send button still disabled.
+                // A null result leaves the screen open for another try.
                 var result = await _alarmUpdateService.CreateAlarmUpdateAsync(update);
                 if(result != null)
                 {
@@ -135,6 +135,8 @@ namespace IxvoNix.Android
                 // Without a current position nothing is sent.
                 Toast.MakeText(this, GetText(Resource.String.location_disabled), ToastLength.Long).Show();
             }
+            btnSend.Enabled = true;
+            btnSend.Alpha = 1f;
         }
     }
 }

@@ -89,18 +89,20 @@ namespace IxvoNix.Android
                 PassiveAlarm.TriggerAt = PassiveAlarm.DateTime + PassiveAlarm.Timer;
 
                 // The returned alarm is what gets stored locally and whose Id tags the reminder;
-                // it can be null.
+                // it can be null, and then the screen stays open for another try.
                 var passiveAlarm = await _passiveAlarmService.RegisterAlarmAsync(PassiveAlarm);
 
                 if (passiveAlarm != null)
+                {
                     await LocalDatabase.SetCurrentPassiveAlarmAsync(passiveAlarm);
 
-                // The reminder fires 30 seconds before the alarm itself: a 10 minute timer gives a
-                // reminder at 9:30 from now. This overwrites Timer on the shown alarm.
-                PassiveAlarm.Timer = PassiveAlarm.Timer - new TimeSpan(0, 0, 30);
-                Remind(PassiveAlarm.Timer, GetText(Resource.String.noti_yourpassbeactiv), GetText(Resource.String.noti_pleasenotifyu), passiveAlarm.Id);
+                    // The reminder fires 30 seconds before the alarm itself: a 10 minute timer gives a
+                    // reminder at 9:30 from now. This overwrites Timer on the shown alarm.
+                    PassiveAlarm.Timer = PassiveAlarm.Timer - new TimeSpan(0, 0, 30);
+                    Remind(PassiveAlarm.Timer, GetText(Resource.String.noti_yourpassbeactiv), GetText(Resource.String.noti_pleasenotifyu), passiveAlarm.Id);
 
-                Finish();
+                    Finish();
+                }
             }
 
             // Re-enabled on every path, including after Finish, so the button works again when the

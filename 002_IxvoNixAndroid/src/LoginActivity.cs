@@ -235,7 +235,7 @@ namespace IxvoNix.Android
                 {
                     // Hide keyboard 
                     var inputMethodManager = (global::Android.Views.InputMethods.InputMethodManager)_activity.GetSystemService(Context.InputMethodService);
-                    inputMethodManager.HideSoftInputFromInputMethod(_activity.CurrentFocus.WindowToken, global::Android.Views.InputMethods.HideSoftInputFlags.NotAlways);
+                    inputMethodManager.HideSoftInputFromWindow(_activity.CurrentFocus.WindowToken, global::Android.Views.InputMethods.HideSoftInputFlags.NotAlways);
                 }
             }
             catch (Exception exception)

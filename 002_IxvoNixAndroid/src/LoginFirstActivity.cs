@@ -120,7 +120,7 @@ namespace IxvoNix.Android
 
                     if(!deviceExist)
                     {
-                        CreateDeviceAsync();
+                        await CreateDeviceAsync();
                     }
 
                     bool settingsExist = await CheckSettingsAsync();
@@ -129,7 +129,7 @@ namespace IxvoNix.Android
                     if (!settingsExist)
                     {
                         // Create settings for user
-                        CreateSettingsAsync();
+                        await CreateSettingsAsync();
                     }
 
                     // Check if workplan and workweek exist
@@ -246,7 +246,7 @@ namespace IxvoNix.Android
             return false;
         }
 
-        private async void CreateDeviceAsync()
+        private async Task CreateDeviceAsync()
         {
             Device device = new Device()
             {
@@ -265,7 +265,7 @@ namespace IxvoNix.Android
             }
         }
 
-        private async void CreateSettingsAsync()
+        private async Task CreateSettingsAsync()
         {
             Settings settings = new Settings()
             {

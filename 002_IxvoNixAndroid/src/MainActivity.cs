@@ -113,7 +113,7 @@ namespace IxvoNix.Android
                     _title = Intent.GetStringExtra("Title");
                     _type = Intent.GetStringExtra("Type");
 
-                    Intent.Extras.Clear();
+                    Intent.RemoveExtra("HasWorkSchedule");
                 }
             }
            
@@ -188,14 +188,14 @@ namespace IxvoNix.Android
                             _title = GetText(Resource.String.work_follow_off);
                             _hasWorkSchedule = true;
                             
-                            Intent.Extras.Clear();
+                            Intent.RemoveExtra("data");
                             return true;
                         }
                         if(pushNotificationData.DataType == "AlarmData")
                         {
                             var alarmData = JsonConvert.DeserializeObject<AlarmData>(jsonStringData.ToString());
 
-                            Intent.Extras.Clear();
+                            Intent.RemoveExtra("data");
                             return true;
                         }
                     }
@@ -241,7 +241,7 @@ namespace IxvoNix.Android
         {
             foreach (var permission in Permissions)
             {
-                if (CheckSelfPermission(permission.Permission) == global::Android.Content.PM.Permission.Denied && !ShouldShowRequestPermissionRationale(permission.Permission))
+                if (CheckSelfPermission(permission.Permission) == global::Android.Content.PM.Permission.Denied)
                 {
                     //show custom alert dialog
                     ShowPermissionDialog(GetString(Resource.String.permission_needed_format, permission.Title), GetString(Resource.String.permission_needed_format, permission.Message), new string[] { permission.Permission });
@@ -755,8 +755,12 @@ namespace IxvoNix.Android
                 {
                     await LocalDatabase.SetAlarmAsync(alarmResult);
                 }
+                else
+                {
+                    UpdateUIEventHelper.WasTriggered = false;
+                }
 
-                UpdateUIEventHelper.UpdateUI(this, alarmResult.Id);
+                UpdateUIEventHelper.UpdateUI(this, alarmResult?.Id ?? 0);
             }
             catch (Exception ex)
             {

@@ -29,10 +29,9 @@ namespace IxvoNix.Android
 
         static bool ActivityVisibile;
         /// <summary>
-        /// A new id is generated each time the process starts, so each run creates its own
-        /// notification channel.
+        /// One fixed id, so each start reuses the same notification channel.
         /// </summary>
-        string _channelId = Guid.NewGuid().ToString();
+        string _channelId = "ixvonix_beacon_channel";
         BeaconManager _beaconManager;
         RegionBootstrap _regionBootstrap;
         Region _backgroundRegion;
@@ -191,7 +190,10 @@ namespace IxvoNix.Android
                 notificationChannel.SetSound(soundUri, null);
             }
             if (SettingsHelper.VibrationEnabled)
+            {
                 builder.SetVibrate(new long[] { 200, 1000 });
+                notificationChannel.SetVibrationPattern(new long[] { 200, 1000 });
+            }
 
             global::Android.App.Notification note = builder.Build();
 

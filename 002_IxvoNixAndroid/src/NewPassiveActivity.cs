@@ -124,11 +124,19 @@ namespace IxvoNix.Android
         private async void GetCurrentLocation()
         {
             var position = await _locationService.GetCurrentLocation();
+            // A location the user picked meanwhile is kept.
+            if (this.SelectedLocation != null)
+            {
+                return;
+            }
             // The position is stored before the address lookup, so Continue can work while the
             // label still shows its layout text.
             this.SelectedLocation = position;
             var txtAddress = await _locationService.GetAddressForPositionAsync(position);
-            btnLocation.Text = txtAddress;
+            if (this.SelectedLocation == position)
+            {
+                btnLocation.Text = txtAddress;
+            }
         }
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)

@@ -372,6 +372,8 @@ namespace IxvoNix.Android
                         // Once the countdown reaches zero, the screen checks whether the alarm has
                         // now fired.
                         layoutNotification.Visibility = ViewStates.Invisible;
+                        btnPassiveAlarm.Enabled = true;
+                        btnPassiveAlarm.Alpha = 1f;
                         LoadTriggeredPassiveAlarm();
                     });
                 }
@@ -468,16 +470,19 @@ namespace IxvoNix.Android
 
                 // When the server reports the fired alarm as ended, the matching check-in timer is
                 // disabled on the server. Local copies are cleared only when it is the same timer
-                // as the one stored locally.
-                if (updatedAlarm.WasTerminated)
+                // as the one stored locally. Without an answer the stored alarm stays as it is.
+                if (updatedAlarm != null && updatedAlarm.WasTerminated)
                 {
                     PassiveAlarm getPassiveAlarmForAlarm = await _passiveAlarmService.GetPassiveForAlarmAsync(triggeredAlarm.Id);
                     getPassiveAlarmForAlarm.Enabled = false;
 
                     PassiveAlarm currentActivePassiveAlarm = await LocalDatabase.GetCurrentPassiveAlarmAsync();
-                    currentActivePassiveAlarm.Enabled = false;
+                    if (currentActivePassiveAlarm != null)
+                    {
+                        currentActivePassiveAlarm.Enabled = false;
+                    }
 
-                    if (getPassiveAlarmForAlarm.Id == currentActivePassiveAlarm.Id)
+                    if (getPassiveAlarmForAlarm.Id == currentActivePassiveAlarm?.Id)
                     {
                         PassiveAlarm updatedPa = await _passiveAlarmService.UpdateAlarmAsync(currentActivePassiveAlarm);
 
@@ -492,7 +497,7 @@ namespace IxvoNix.Android
                     }
                     else
                     {
-                        // Different timer: only the server-side copy is disabled, and the local
+                        // Different timer, or none stored: only the server-side copy is disabled, and the local
                         // fired alarm stays, so the screen still shows it as fired.
                         PassiveAlarm updatedPa = await _passiveAlarmService.UpdateAlarmAsync(getPassiveAlarmForAlarm);
                     }

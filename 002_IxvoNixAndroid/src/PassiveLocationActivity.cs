@@ -51,8 +51,11 @@ namespace IxvoNix.Android
                 var markerOptions = new MarkerOptions();
                 markerOptions.SetPosition(args.Coordinates);
                 markerOptions.SetTitle(GetText(Resource.String.message_location));
-                // An existing marker is not removed here, so this path can leave an earlier marker
-                // on the map.
+                if (_marker != null)
+                {
+                    _marker.Remove();
+                }
+
                 _marker = _googleMap.AddMarker(markerOptions);
                 //Zoom on Selected location
                 _googleMap.AnimateCamera(CameraUpdateFactory.NewLatLngZoom(args.Coordinates, 15));

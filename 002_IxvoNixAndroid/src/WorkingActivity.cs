@@ -109,13 +109,12 @@ namespace IxvoNix.Android
             _btnManagePlans.Click += BtnManagePlans_Click;
         }
 
-        protected override void OnResume()
+        protected override async void OnResume()
         {
             base.OnResume();
-            // Async void without await, so the plan list may still be loading when the week
-            // spinner selects the current week. An id lookup in that window can miss, and IndexOf
-            // then gives -1.
-            SelectedPlanSpinnerAsync();
+            // The plan list is loaded before the week spinner selects the current week, so the
+            // week's stored plan is found in it.
+            await SelectedPlanSpinnerAsync();
             CurrentWeekSpinner();
         }
 
@@ -153,6 +152,7 @@ namespace IxvoNix.Android
             _btnSave.Alpha = 0.5f;
 
             var dbWeek = await _workWeekService.GetWorkWeekForUserAsync(UserInfo.Id, CurrentWeek);
+            var saved = false;
 
             if (dbWeek == null)
             {
@@ -175,6 +175,7 @@ namespace IxvoNix.Android
 
                     await LocalDatabase.AddWorkWeekAsync(dbWeek);
                     await LocalDatabase.AddWorkPlanAsync(SelectedWorkPlan);
+                    saved = true;
                 }
             }
             else
@@ -192,6 +193,7 @@ namespace IxvoNix.Android
                     {
                         await LocalDatabase.AddWorkWeekAsync(dbWeek);
                         await LocalDatabase.AddWorkPlanAsync(SelectedWorkPlan);
+                        saved = true;
                     }
                 }
                 else
@@ -200,9 +202,12 @@ namespace IxvoNix.Android
                 }
             }
 
-            // Triggers are renewed even after a failed save. A newly built week that was never
-            // stored still has its default Id at this point.
-            await ConfigureTriggersAsync(dbWeek.Id);
+            // Triggers are renewed only for a saved week. After a failed save the screen still
+            // closes, so the error dialog shows on the main screen it was built on.
+            if (saved)
+            {
+                await ConfigureTriggersAsync(dbWeek.Id);
+            }
 
             Finish();
 
@@ -222,14 +227,14 @@ namespace IxvoNix.Android
             {
                 var now = DateTime.Now;
                 var utc = DateTime.UtcNow;
-                // Whole hours between local time and UTC. For example, 14:30 local and 12:30 UTC
-                // give 2, which is sent as 3 because of the extra +1. Offsets of half an hour are
-                // cut off.
-                var hourOffset = (now - utc).Hours;
+                // Hours between local time and UTC, rounded, since the two clocks are read a moment
+                // apart. For example, 14:30 local and 12:30 UTC give 2. Offsets of half an hour do
+                // not fit the whole hours that are sent.
+                var hourOffset = (int)Math.Round((now - utc).TotalHours);
                 var trigger = new CreateTriggerViewModel()
                 {
                     UserTag = UserInfo.UserName.Split('@')[0],
-                    HoursOffset = hourOffset + 1
+                    HoursOffset = hourOffset
                 };
 
                 var result = await _triggersService.CreateAsync(weekId, trigger);
@@ -288,10 +293,10 @@ namespace IxvoNix.Android
         private void CurrentWeekSpinner()
         {
             // The number of weeks comes from the ISO-style rule, with the first four-day week and
-            // Monday as first day. Dec 31 falls in week 52 or 53, or in week 1 of the next year.
+            // Monday as first day. Dec 28 always falls in the year's last week, 52 or 53.
             int year = CultureInfo.InvariantCulture.Calendar.GetYear(DateTime.Now);
-            DateTime lastDay = new DateTime(year, 12, 31);
-            int totalWeeks = CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(lastDay, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
+            DateTime lastDay = new DateTime(year, 12, 28);
+            int totalWeeks = CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(lastDay, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
 
             var adapterSource = new List<Week>();
             for (var id = 1; id <= totalWeeks; id++)
@@ -307,7 +312,8 @@ namespace IxvoNix.Android
             Weeks = adapterSource;
             var adapter = new WeeksAdapter(this, adapterSource);
 
-            // Each OnResume adds this handler again, so one selection can fire it several times.
+            // Each OnResume comes here again; the handler is removed first, so it is added once.
+            _spCurrentWeek.ItemSelected -= SpCurrentWeek_ItemSelected;
             _spCurrentWeek.ItemSelected += SpCurrentWeek_ItemSelected;
             _spCurrentWeek.Adapter = adapter;
 
@@ -316,7 +322,7 @@ namespace IxvoNix.Android
             _spCurrentWeek.SetSelection(Weeks.IndexOf(Weeks.FirstOrDefault(w => w.Id == week)));
         }
 
-        private async void SelectedPlanSpinnerAsync()
+        private async System.Threading.Tasks.Task SelectedPlanSpinnerAsync()
         {
             List<WorkPlan> result = new List<WorkPlan>();
             if (NetworkHelper.HasInternet())
@@ -342,6 +348,7 @@ namespace IxvoNix.Android
 
                 var adapter = new WorkPlanAdapter(this, result);
 
+                _spSelectedPlan.ItemSelected -= SpSelectedPlan_ItemSelected;
                 _spSelectedPlan.ItemSelected += SpSelectedPlan_ItemSelected;
                 _spSelectedPlan.Adapter = adapter;
             }
@@ -486,13 +493,13 @@ namespace IxvoNix.Android
         }
 
         /// <summary>
-        /// The flag is set to true here too, so after a reset every day flag reads true.
+        /// The flag is cleared with its checkbox.
         /// </summary>
         private void Reset(CheckBox checkBox, TextView time, out bool control)
         {
             checkBox.Checked = false;
             time.Text = "-";
-            control = true;
+            control = false;
         }
 
         private void ResetUI()

@@ -51,12 +51,11 @@ namespace IxvoNix.Android.Adapters
             if (item.Location?.Distance != null)
             {
                 double distance = (double)item.Location.Distance;
-                // Zero is handled apart because the "#.00" format drops the leading zero, so 0
-                // would come out as ".00 km".
+                // Zero gets its own text; other distances show in km with two decimals.
                 if (distance == 0)
                     strDistance = "0 m";
                 else
-                    strDistance = $"{((distance / 1000)).ToString("#.00")} km";
+                    strDistance = $"{((distance / 1000)).ToString("0.00")} km";
             }
             else
             {
@@ -73,9 +72,13 @@ namespace IxvoNix.Android.Adapters
 
             if (values.Count > 0)
             {
-                // The nested list is sized by hand at 80 pixels per message; with no messages the
-                // height set for the earlier item stays.
+                // The nested list is sized by hand at 80 pixels per message; with none it has no
+                // height, so a recycled row drops the earlier item's.
                 lstTest.LayoutParameters.Height = values.Count * 80;
+            }
+            else
+            {
+                lstTest.LayoutParameters.Height = 0;
             }
             // Keeping the inner list out of focus lets taps reach the outer row.
             lstTest.Focusable = false;

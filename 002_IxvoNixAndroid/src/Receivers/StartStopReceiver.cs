@@ -40,11 +40,10 @@ namespace IxvoNix.Android.Receivers
             mainActivity.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask);
 
 
-            // Android matches PendingIntents by request code and intent, not extras. With request
-            // code 0 and UpdateCurrent, every notification shares one PendingIntent, and the
-            // newest extras replace earlier ones.
+            // Android matches PendingIntents by request code and intent, not extras. The alarm id
+            // as request code gives each notification its own PendingIntent and extras.
             PendingIntent resultPendingIntent =
-                 PendingIntent.GetActivity(context, 0, mainActivity, PendingIntentFlags.UpdateCurrent);
+                 PendingIntent.GetActivity(context, id, mainActivity, PendingIntentFlags.UpdateCurrent);
 
             // One channel per alarm id. On Android 8 and later a channel's sound and importance
             // are fixed once it exists, so a later sound setting only affects ids not yet seen.
@@ -68,8 +67,10 @@ namespace IxvoNix.Android.Receivers
 
             if (SettingsHelper.VibrationEnabled)
             {
-                // Vibration pattern: wait 200 ms, then vibrate for 1000 ms.
+                // Vibration pattern: wait 200 ms, then vibrate for 1000 ms. On Android 8 and later
+                // the channel's pattern is the one that counts.
                 builder.SetVibrate(new long[] { 200, 1000 });
+                channel.SetVibrationPattern(new long[] { 200, 1000 });
             }
 
             NotificationManager notificationMessageManager = context.GetSystemService(Context.NotificationService) as NotificationManager;

@@ -140,8 +140,9 @@ namespace IxvoNix.Android.Services
                     break;
             }
 
-            // OneShot means the tap intent can be used only once.
-            PendingIntent pendingIntent = PendingIntent.GetActivity(this, MainActivity.ALARM_NOTIFICATION_ID, intent, PendingIntentFlags.OneShot);
+            // OneShot means the tap intent can be used only once; UpdateCurrent gives an untapped
+            // one the new alarm's extras.
+            PendingIntent pendingIntent = PendingIntent.GetActivity(this, MainActivity.ALARM_NOTIFICATION_ID, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
 
             // Vibration and sound are set on the channel, and on Android a channel's settings stay
             // fixed once it is created under the same id, so later changes to these settings may
@@ -308,8 +309,9 @@ namespace IxvoNix.Android.Services
 
             if (SettingsHelper.VibrationEnabled)
             {
-                // Vibration is set on the builder here, not on the channel as in the alarm path.
+                // Vibration is set on the builder, and on the channel as in the alarm path.
                 notificationBuilder.SetVibrate(new long[] { 200, 1000 });
+                notificationChannel.SetVibrationPattern(new long[] { 200, 1000 });
             }
 
             NotificationManager notificationManager = (NotificationManager)this.GetSystemService(Context.NotificationService);
@@ -425,7 +427,7 @@ namespace IxvoNix.Android.Services
                     break;
             }
 
-            PendingIntent pendingIntent = PendingIntent.GetActivity(this, MainActivity.ALARM_NOTIFICATION_ID, intent, PendingIntentFlags.OneShot);
+            PendingIntent pendingIntent = PendingIntent.GetActivity(this, MainActivity.ALARM_NOTIFICATION_ID, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
 
             NotificationChannel notificationChannel = new NotificationChannel(MainActivity.CHANNEL_ID, "IxvoNix Channel", NotificationImportance.High);
             NotificationCompat.Builder notificationBuilder = new NotificationCompat.Builder(this)                

@@ -47,6 +47,7 @@ namespace Android.App
 		protected virtual void OnPause() => Dispatch(c => c.OnActivityPaused(this));
 		protected virtual void OnStop() => Dispatch(c => c.OnActivityStopped(this));
 		protected virtual void OnDestroy() => Dispatch(c => c.OnActivityDestroyed(this));
+		protected virtual void OnSaveInstanceState(Bundle outState) { }
 		protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
 		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
 
@@ -135,6 +136,5 @@ namespace Android.App
 		}
 
 		public void RequestPermissions(string[] permissions, int requestCode) => Host.RequestPermissions(this, permissions, requestCode);
-		public bool ShouldShowRequestPermissionRationale(string permission) => false;
 	}
 }

@@ -17,6 +17,7 @@ namespace Android.OS
 		public ICollection<string> KeySet() => _map.Keys;
 		public object Get(string key) => _map.TryGetValue(key, out var v) ? v : null;
 		public string GetString(string key) => Get(key) as string;
+		public void PutString(string key, string value) => _map[key] = value;
 		public int GetInt(string key) => GetInt(key, 0);
 		public int GetInt(string key, int defaultValue) => Get(key) is int i ? i : defaultValue;
 		public bool GetBoolean(string key, bool defaultValue) => Get(key) is bool b ? b : defaultValue;

@@ -107,7 +107,7 @@ namespace Android.Views.InputMethods
 	public class InputMethodManager : Java.Lang.Object
 	{
 		/// <summary>Hides the keyboard; true when it was shown.</summary>
-		public bool HideSoftInputFromInputMethod(Android.OS.IBinder token, HideSoftInputFlags flags)
+		public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags)
 		{
 			var shown = Host.KeyboardShown;
 			Host.KeyboardShown = false;

@@ -37,6 +37,9 @@ namespace IxvoNix.Tests.App
             Assert.Equal(48.3051, (double)alarm["Location"]["Latitude"]);
             Assert.Equal("Hauptstrasse 12, 4020", (string)alarm["Location"]["Address"]);
 
+            Confirm("ben", 150, "Later");
+            Run("page 1", "page 0");
+            Until("TvTime TextView \"2 hours 30 minutes ago\"");
             Confirm("carl", 0, "Coming too");
             Confirm("ben", 5, "On my way");
             Run("page 1", "page 0");
@@ -49,6 +52,7 @@ namespace IxvoNix.Tests.App
             screen = Run("tap BtnAlarm");
             Assert.Contains("LayoutActiveAlarm LinearLayout background #10a0a2", screen);
             Assert.Contains("BtnAlarm ImageButton image ic_alert", screen);
+            Assert.Contains("TvAlarmNotif TextView \"Alarm terminated\"", screen);
             Assert.DoesNotContain("TvMessage", screen);
             Assert.True((bool)Alarm()["WasTerminated"]);
         }

@@ -43,6 +43,22 @@ namespace IxvoNix.Tests.App
             Assert.Contains("btnPassiveAlarm ImageButton image micromidebexpassive_fixedWhitev5\n", screen);
             Assert.DoesNotMatch(Reminder, screen);
             Assert.Equal("", Active());
+
+            // A day later on the server the phone's token has expired: the start is refused and its screen stays.
+            Backend("POST", "/operator/clock/advance/2880");
+            screen = Run("tap btnPassiveAlarm", "tap btnDuration", "time 00:01", "tap btnContinue", "tap imageButtonStartPassiveAlarm");
+            Assert.Contains("== DetailsPassiveAlarmActivity", screen);
+            Assert.DoesNotMatch("(?m)^error |" + Reminder, screen);
+        }
+
+        [Fact]
+        public void CountdownAtZeroEnablesTheButtonAgain()
+        {
+            LoginToMain("anna");
+            Run("gps 48.3051 14.2862", "page 1", "tap btnPassiveAlarm", "tap btnDuration", "time 00:01", "tap btnContinue", "tap imageButtonStartPassiveAlarm");
+            Assert.Contains("btnPassiveAlarm ImageButton image micromidebexpassive_fixedWhitev5 [disabled]", Until("Remaining time"));
+            System.Threading.Thread.Sleep(60000);
+            Until("btnPassiveAlarm ImageButton image micromidebexpassive_fixedWhitev5\n");
         }
 
         [Fact]

@@ -39,17 +39,16 @@ namespace IxvoNix.Tests.App
         }
 
         [Fact]
-        public void RefusedTriggerDeleteShowsTheErrorAndCreatesNothing()
+        public void FailedSaveShowsTheErrorAndRenewsNoTrigger()
         {
             LoginToMain("anna");
             Run("menu menuWorkWeek", "select spCurrentWeek " + (_week - 1), "select spSelectedPlan 1");
-            // A day later on the server the phone's token has expired: the week is not stored and the trigger delete is refused.
+            // A day later on the server the phone's token has expired: the week is not stored.
             Backend("POST", "/operator/clock/advance/2880");
 
             var screen = Run("tap btnSave");
             Assert.Contains("dialog \"Error\" \"No internet connection.\"", screen);
-            Assert.Contains("toast \"The reminders could not be updated.\"", screen);
-            Assert.DoesNotContain("Reminders updated.", screen);
+            Assert.DoesNotContain("toast", screen);
             Assert.Equal("", Backend("GET", "/api/workweeks/u-anna/" + _week, null, "anna"));
         }
     }
