@@ -144,18 +144,18 @@ namespace IxvoNix.Android.Beacon
         }
 
         /// <summary>
-        /// Awaits the first beacon this instance ever publishes. After that, later calls return the
-        /// same beacon at once.
+        /// Awaits the first beacon this instance ever publishes, ranging until it arrives. After
+        /// that, later calls return the same beacon at once.
         /// </summary>
         public async Task<SharedBeacon> GetClosestBeacon()
         {
             StartMonitoring();
             StartRanging();
             var task = _closestBeacon.Task;
+            var repsonse = await task;
+
             StopRanging();
             StopMonitoring();
-
-            var repsonse = await task;
 
             return repsonse;
         }
