@@ -82,16 +82,21 @@ namespace IxvoNix.Tests.App
             Assert.DoesNotContain("dialog", screen);
         }
 
-        [Fact]
-        public void AlarmFiredByTheServerTurnsTheScreenRedAndATapEndsIt()
+        /// <summary>Anna's alarm, started on another of her devices, fired by the server once its clock passes its time, then shown on the passive tab.</summary>
+        void FiredByTheServer()
         {
             LoginToMain("anna");
-            // Started on another of anna's devices; the server's clock then passes its time.
             Backend("POST", "/api/passivealarms", "{\"UserId\":\"u-anna\",\"DateTime\":\"" + DateTime.UtcNow.ToString("o")
                 + "\",\"Timer\":\"00:01:00\",\"Message\":\"Checking the cellar\",\"Enabled\":true,\"Location\":{\"Latitude\":48.3051,\"Longitude\":14.2862}}", "anna");
             Backend("POST", "/operator/clock/advance/2");
             Run("page 1");
             Until("layPassiveAlarm LinearLayout background #ff0000");
+        }
+
+        [Fact]
+        public void AlarmFiredByTheServerTurnsTheScreenRedAndATapEndsIt()
+        {
+            FiredByTheServer();
             var alarmId = JObject.Parse(Active())["AlarmId"];
 
             var screen = Run("tap btnPassiveAlarm");
@@ -99,6 +104,17 @@ namespace IxvoNix.Tests.App
             Assert.Contains("btnPassiveAlarm ImageButton image micromidebexpassive_fixedWhitev5", screen);
             Assert.True((bool)JObject.Parse(Backend("GET", "/api/alarms/" + alarmId, null, "anna"))["WasTerminated"]);
             Assert.Equal("", Active());
+        }
+
+        [Fact]
+        public void AFiredAlarmStaysWhenTheServerGivesNoAnswer()
+        {
+            FiredByTheServer();
+            // A day later on the server the phone's token has expired: the alarm is asked for again and not given.
+            Backend("POST", "/operator/clock/advance/2880");
+            Run("page 0", "page 1");
+            System.Threading.Thread.Sleep(1000);
+            Assert.Contains("layPassiveAlarm LinearLayout background #ff0000", Run("screen"));
         }
     }
 }
