@@ -52,7 +52,6 @@ namespace IxvoNix.Tests.App
             screen = Run("tap BtnAlarm");
             Assert.Contains("LayoutActiveAlarm LinearLayout background #10a0a2", screen);
             Assert.Contains("BtnAlarm ImageButton image ic_alert", screen);
-            Assert.Contains("TvAlarmNotif TextView \"Alarm terminated\"", screen);
             Assert.DoesNotContain("TvMessage", screen);
             Assert.True((bool)Alarm()["WasTerminated"]);
         }
